@@ -1,0 +1,57 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using CommunityToolkit.Mvvm.Input;
+using Meldedex.App.WPF.Services;
+using Meldedex.App.WPF.Services.Navigation;
+using Meldedex.Logging;
+using Meldedex.Sdk;
+
+namespace Meldedex.App.WPF.ViewModels;
+
+public class BreathManeuverFeedbackViewModel
+{
+    #region Properties
+
+    public BreathGaugeViewModel BreathGauge { get; }
+
+    public string BackgroundImage => BreathGauge.TestType == TestType.StandardTest
+        ? "../Resources/Images/10s.png"
+        : "../Resources/Images/6s.png";
+    #endregion
+
+    #region Construction
+
+    public BreathManeuverFeedbackViewModel(TestType testType)
+    {
+        BreathGauge = new BreathGaugeViewModel(testType, MeldedexService.sdk);
+        BreathGauge.StartTest();
+    }
+
+    #endregion
+
+    #region Commands
+
+    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
+    private RelayCommand exitCommand;
+
+    [ExcludeFromCodeCoverage]
+    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
+    public IRelayCommand ExitCommand => exitCommand ?? (exitCommand = new RelayCommand(Exit));
+
+    private void Exit()
+    {
+
+        BreathGauge.Reset();
+        MeldedexService.sdk.Meldedex?.StopTest();
+        if (string.IsNullOrEmpty(NavigationServiceContext.QCUserName))
+        {
+            NavigationService.Instance.GoTo(ViewPageTypes.DashboardPage);
+        }
+        else
+        {
+            NavigationService.Instance.GoTo(ViewPageTypes.QualityControlPage);
+        }
+    }
+
+    #endregion
+}

@@ -1,0 +1,12 @@
+namespace Meldedex.Common.Enums
+{
+    /// <summary>
+    /// The qualification state of a QC user.
+    /// </summary>
+    public enum QualityControlUserStatus
+    {
+        ConditionallyQualified,
+        Qualified,
+        Disqualified
+    }
+}

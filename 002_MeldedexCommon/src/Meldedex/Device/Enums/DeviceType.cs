@@ -1,0 +1,17 @@
+namespace Meldedex.Device.Enums;
+
+/// <summary>
+/// How the measuring device is linked to the host.
+/// </summary>
+public enum DeviceType
+{
+    /// <summary>
+    /// Android device paired via BLE
+    /// </summary>
+    BLE,
+
+    /// <summary>
+    /// Windows device connected via USB
+    /// </summary>
+    USB
+}
