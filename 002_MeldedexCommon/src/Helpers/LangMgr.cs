@@ -29,8 +29,8 @@ namespace Meldedex.Common.Helpers
 		{
 			get
 			{
-				// Building the resource manager also sets the culture name before reading it, so
-				// this read cannot recurse. It also replaces the cached manager.
+				// Building the resource manager also sets the culture name. It also replaces the
+				// cached manager.
 				if ( _currentCultureName == String.Empty )
 				{
 					_lang = GetResourceManagerForCurrentCulture();
@@ -45,14 +45,16 @@ namespace Meldedex.Common.Helpers
 
 		private static ResourceManager GetResourceManagerForCurrentCulture()
 		{
-			CurrentCultureName = CultureInfo.CurrentCulture.Name;
-			if ( !CheckCultureFileExists( CurrentCultureName ) )
+			// Reads the field, not the property: the invariant culture's name is empty, and reading
+			// the property while it is empty would build the manager again.
+			_currentCultureName = CultureInfo.CurrentCulture.Name;
+			if ( !CheckCultureFileExists( _currentCultureName ) )
 			{
-				CurrentCultureName = GetDefaultCultureInfoName();
+				_currentCultureName = GetDefaultCultureInfoName();
 			}
 
 			// Resource class names use underscores, so "en-US" maps to "...Languages.en_US".
-			string resourceFileName    = $"Meldedex.Common.Resources.Languages.{CurrentCultureName.Replace( "-", "_" )}";
+			string resourceFileName    = $"Meldedex.Common.Resources.Languages.{_currentCultureName.Replace( "-", "_" )}";
 			return new ResourceManager( resourceFileName, typeof(Resources.Languages.en_US).Assembly );
 		}
 

@@ -13,5 +13,10 @@ public enum DeviceType
     /// <summary>
     /// Windows device connected via USB
     /// </summary>
-    USB
+    USB,
+
+    /// <summary>
+    /// No link known yet
+    /// </summary>
+    None
 }
