@@ -32,9 +32,9 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         
         //if user has no positive tests or only one, result is failed if any failed, otherwise indeterminate
         if (positiveUserTests.Count <= 1)
-            return positiveUserTests.Any(x => x.Result == TestResult.Failed) 
-                ? QualityControlUserStatus.Failed 
-                : QualityControlUserStatus.Indeterminate;
+            return positiveUserTests.Any(x => x.Result == TestResult.Fail) 
+                ? QualityControlUserStatus.Disqualified 
+                : QualityControlUserStatus.ConditionallyQualified;
         
         // Returns up to 3 passed tests that fall close enough together in time and score. A passed
         // test with no close neighbours still comes back on its own.
@@ -43,13 +43,13 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         // With two positive tests, both must qualify together to stay Indeterminate.
         if (positiveUserTests.Count < 3) //means user doesn't have all 3 tests
             return bestResults.Count == positiveUserTests.Count
-                ? QualityControlUserStatus.Indeterminate
-                : QualityControlUserStatus.Failed;
+                ? QualityControlUserStatus.ConditionallyQualified
+                : QualityControlUserStatus.Disqualified;
             
         //if user has all 3 tests
         return bestResults.Count == 3 
-            ? QualityControlUserStatus.Passed 
-            : QualityControlUserStatus.Failed;
+            ? QualityControlUserStatus.Qualified 
+            : QualityControlUserStatus.Disqualified;
     }
     
     /// <summary>
@@ -83,7 +83,7 @@ public class QCTestAnalyzer : IQCTestAnalyzer
     /// Passes only for scores from -4 to 4, both ends included.
     /// </summary>
     private static TestResult GetNegativeQCTestResult(QCUserTest userTest)
-        => userTest.Score is >= -4 and <= 4 ? TestResult.Passed : TestResult.Failed;
+        => userTest.Score is >= -4 and <= 4 ? TestResult.Pass : TestResult.Fail;
 
     private static TestResult GetPositiveQCTestResult(QCUserTest userTest, int? targetScore)
     {
@@ -104,8 +104,8 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         var qcTestConditionSatisfied = testScore is >= 5 and <= 40;
 
         return qcTestConditionSatisfied && targetScoreSatisfied
-            ? TestResult.Passed
-            : TestResult.Failed;
+            ? TestResult.Pass
+            : TestResult.Fail;
     }
 
     /// <summary>
@@ -115,7 +115,7 @@ public class QCTestAnalyzer : IQCTestAnalyzer
     private static List<QCUserTest> GetQualifyingTests(IEnumerable<QCUserTest> positiveUserTests)
     {
         var successfulTests = positiveUserTests
-            .Where(x => x.Result == TestResult.Passed)
+            .Where(x => x.Result == TestResult.Pass)
             .OrderBy(x => x.TestDateTime)
             .ToList();
             
