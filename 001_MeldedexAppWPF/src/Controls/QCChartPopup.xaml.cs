@@ -1,4 +1,3 @@
-using Meldedex.App.WPF.Controls.Base;
 using Meldedex.App.WPF.Services.QualityControl;
 using Meldedex.App.WPF.ViewModels;
 using OxyPlot;

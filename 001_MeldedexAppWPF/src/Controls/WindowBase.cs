@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
-using Meldedex.App.WPF.Extensions;
 using CommunityToolkit.Mvvm.Input;
 
 namespace Meldedex.App.WPF.Controls;

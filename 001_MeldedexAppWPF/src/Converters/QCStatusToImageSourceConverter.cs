@@ -27,13 +27,13 @@ namespace Meldedex.App.WPF.Converters
             QCStatus status = (QCStatus)value;
             switch (status)
             {
-                case QCStatus.Passed:
+                case QCStatus.Valid:
                     return GreenQualityControlImagePath;
-                case QCStatus.Warning:
+                case QCStatus.Expired:
                     return YellowQualityControlImagePath;
                 case QCStatus.Failed:
                     return RedQualityControlImagePath;
-                case QCStatus.None:
+                case QCStatus.Disabled:
                 // Enum values outside the listed cases also fall back to the neutral image.
                 default:
                     return QualityControlImagePath;

@@ -41,8 +41,8 @@ namespace Meldedex.App.WPF.Converters
             // including undefined enum values, shows the neutral image.
             return value switch
             {
-                TestResult.Failed => RedQualityControlImagePath,
-                TestResult.Passed => GreenQualityControlImagePath,
+                TestResult.Fail => RedQualityControlImagePath,
+                TestResult.Pass => GreenQualityControlImagePath,
                 _ => QualityControlImagePath
             };
         }

@@ -35,7 +35,7 @@ namespace Meldedex.App.WPF.Services
         /// </summary>
         public static bool IsRealTest()
         {
-            return ( TestType == TestType.Prepurge || TestType == TestType.Postpurge) && QCUserName == null;
+            return ( TestType == TestType.SixSecond || TestType == TestType.TenSecond) && QCUserName == null;
         }
 
     }

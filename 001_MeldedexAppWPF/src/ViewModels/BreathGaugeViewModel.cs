@@ -42,13 +42,13 @@ public class BreathGaugeViewModel : ViewModelBase
         {
             switch (TestType)
             {
-                case TestType.TutorialTraining:
-                    return TutorialTestType == TestType.StandardTest ? 10 : 6;
-                case TestType.ShortTest:
+                case TestType.Training:
+                    return TutorialTestType == TestType.TenSecond ? 10 : 6;
+                case TestType.SixSecond:
                     return 6;
-                case TestType.Baseline:
+                case TestType.QualityControl:
                     break;
-                case TestType.StandardTest:
+                case TestType.TenSecond:
                     break;
                 default:
                     return 10;
@@ -171,7 +171,7 @@ public class BreathGaugeViewModel : ViewModelBase
 
     private readonly object _eventLock = new();
 
-    private GaugePromptEnum _gaugePrompt = GaugePromptEnum.Nothing;
+    private GaugePromptEnum _gaugePrompt = GaugePromptEnum.StartBlowing;
 
     #endregion
 
@@ -186,7 +186,7 @@ public class BreathGaugeViewModel : ViewModelBase
         TrainingTimer.Stop();
         TrainingTimer.Reset();
 
-        GaugePrompt = GaugePromptEnum.Nothing;
+        GaugePrompt = GaugePromptEnum.StartBlowing;
         ShowRetryButton = false;
         NavigationServiceContext.IsErrorOccurred = false;
         TimeRemaining = TestDuration;
@@ -208,9 +208,9 @@ public class BreathGaugeViewModel : ViewModelBase
         if (MeldedexSdk.Meldedex == null) return;
         switch (TestType)
         {
-            case TestType.ShortTest:
-            case TestType.StandardTest:
-            case TestType.Baseline:
+            case TestType.SixSecond:
+            case TestType.TenSecond:
+            case TestType.QualityControl:
                 MeldedexSdk.Meldedex.TestFlowRate += CurrentMeldedex_TestFlowRate;
                 MeldedexSdk.Meldedex.MeldedexError += CurrentMeldedex_Meldedex_Error;
                 break;
@@ -236,9 +236,9 @@ public class BreathGaugeViewModel : ViewModelBase
     {
         switch (TestType)
         {
-            case TestType.ShortTest:
-            case TestType.StandardTest:
-            case TestType.Baseline:
+            case TestType.SixSecond:
+            case TestType.TenSecond:
+            case TestType.QualityControl:
                 UserName = NavigationServiceContext.QCUserName;
                 if (UserName != string.Empty) UserName = NavigationServiceContext.QCUserName + " ";
                 break;
@@ -339,17 +339,17 @@ public class BreathGaugeViewModel : ViewModelBase
             }
 
             if (ellapsed > _timeToWaitForSoundInMs &&
-                (TestType != TestType.TutorialTraining || TrainingTimer.IsRunning))
+                (TestType != TestType.Training || TrainingTimer.IsRunning))
                 SoundService.Instance.Play(GaugeData);
         }));
 
         if (TrainingTimer.Elapsed.Seconds >= TestDuration) return;
 
         if (GaugeData < Consts.GaugeDataLow)
-            GaugePrompt = GaugePromptEnum.Slower;
+            GaugePrompt = GaugePromptEnum.ExhaleHarder;
         else if (GaugeData > Consts.GaugeDataHigh)
-            GaugePrompt = GaugePromptEnum.Faster;
+            GaugePrompt = GaugePromptEnum.ExhaleSofter;
         else
-            GaugePrompt = GaugePromptEnum.Perfect;
+            GaugePrompt = GaugePromptEnum.Good;
     }
 }

@@ -14,7 +14,7 @@ public class BreathManeuverFeedbackViewModel
 
     public BreathGaugeViewModel BreathGauge { get; }
 
-    public string BackgroundImage => BreathGauge.TestType == TestType.StandardTest
+    public string BackgroundImage => BreathGauge.TestType == TestType.TenSecond
         ? "../Resources/Images/10s.png"
         : "../Resources/Images/6s.png";
     #endregion

@@ -113,7 +113,7 @@ public class DashboardViewModel : ViewModelBase
     private void StandardTest()
     {
         LoggerService.LogInfo("DashboardView - Starting standard test.");
-        OnTestButtonClicked(TestType.StandardTest);
+        OnTestButtonClicked(TestType.TenSecond);
     }
 
     [ExcludeFromCodeCoverage]
@@ -123,7 +123,7 @@ public class DashboardViewModel : ViewModelBase
     private void ShortTest()
     {
         LoggerService.LogInfo("DashboardView - Starting short test.");
-        OnTestButtonClicked(TestType.ShortTest);
+        OnTestButtonClicked(TestType.SixSecond);
     }
 
     #endregion
@@ -136,7 +136,7 @@ public class DashboardViewModel : ViewModelBase
     {
         NOSensorErrorOnConnect: false,
         Properties: { BatteryLevel: >= 5 } or { IsCharging: true }
-    } && _meldedexSdk.Meldedex.CheckDeviceBeforeTest() != MeldedexState.Purge;
+    } && _meldedexSdk.Meldedex.CheckDeviceBeforeTest() != MeldedexState.Purging;
 
     private bool CanStartTest() => _meldedexSdk.Meldedex?.CanPerformTests() ?? false;
 
@@ -150,7 +150,7 @@ public class DashboardViewModel : ViewModelBase
 
         ScoreService.ResetForTest();
 
-        if (_meldedexSdk.Meldedex.CheckDeviceBeforeTest() == MeldedexState.Purge)
+        if (_meldedexSdk.Meldedex.CheckDeviceBeforeTest() == MeldedexState.Purging)
             return;
 
         _meldedexSdk.Meldedex.UpdateDeviceInfo();
@@ -187,7 +187,7 @@ public class DashboardViewModel : ViewModelBase
 
         switch  (currentMeldedex.State)
         {
-            case MeldedexState.Purge:
+            case MeldedexState.Purging:
                 BottomMessage = I18N.FormattedString("PurgingXSeconds", NavigationServiceContext.PurgeTimer);
                 break;
             case var _ when !currentMeldedex.ReadyForTest:

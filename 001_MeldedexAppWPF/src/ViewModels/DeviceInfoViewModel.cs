@@ -92,7 +92,7 @@ public partial class DeviceInfoViewModel : ViewModelBase
 
         // Passing null raises PropertyChanged for every property at once, so the view rebinds all
         // of the child view models replaced above.
-        OnPropertyChanged(null);
+        OnPropertyChanged((string?)null);
     }
 
     #endregion Public Methods

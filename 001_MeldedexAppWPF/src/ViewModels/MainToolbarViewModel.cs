@@ -15,7 +15,7 @@ namespace Meldedex.App.WPF.ViewModels
     /// Menu view model; every command raises NavigationItemClicked after acting so the host can
     /// close the menu.
     /// </summary>
-    public class MainToolbarViewModel : ViewModelBase
+    public partial class MainToolbarViewModel : ViewModelBase
     {
         public MainToolbarViewModel()
         {

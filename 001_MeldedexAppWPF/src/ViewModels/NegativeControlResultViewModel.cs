@@ -13,7 +13,7 @@ using Application = System.Windows.Application;
 
 namespace Meldedex.App.WPF.ViewModels
 {
-    public class NegativeControlResultViewModel : ViewModelBase
+    public partial class NegativeControlResultViewModel : ViewModelBase
     {
         /// <summary>
         /// Everything is computed once here from navigation context, so the result reflects the
@@ -52,7 +52,7 @@ namespace Meldedex.App.WPF.ViewModels
             // Navigates the named ContentFrame directly rather than through NavigationService;
             // does nothing if the frame is not found.
             var frameContent = Application.Current?.MainWindow?.FindName("ContentFrame") as System.Windows.Controls.Frame;
-            frameContent?.Navigate(new BreathManeuverFeedbackView(TestType.QCNegative));
+            frameContent?.Navigate(new BreathManeuverFeedbackView(TestType.QualityControl));
         }
 
         [RelayCommand]

@@ -33,7 +33,7 @@ namespace Meldedex.App.WPF.ViewModels
                 SubscribeToMeldedexEvents(currentMeldedex);
                 // Not awaited, so the constructor returns before the test starts; results arrive
                 // only through the subscribed events.
-                currentMeldedex.StartTestAsync(TestType.QCNegative); // start negative test
+                currentMeldedex.StartTestAsync(TestType.QualityControl); // start negative test
                 LoggerService.LogInfo("NegativeControlTestView - Starting Quality Control test.");
             }
 

@@ -10,7 +10,7 @@ using Application = System.Windows.Application;
 
 namespace Meldedex.App.WPF.ViewModels
 {
-    public class PastResultsViewModel : ViewModelBase
+    public partial class PastResultsViewModel : ViewModelBase
     {
         private Result? _selectedResult = null;
 

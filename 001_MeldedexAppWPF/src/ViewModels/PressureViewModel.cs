@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Meldedex.App.WPF.Resources;
 using Meldedex.Common.Resources.Languages;
 
 namespace Meldedex.App.WPF.ViewModels

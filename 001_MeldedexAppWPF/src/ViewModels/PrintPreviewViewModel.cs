@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Meldedex.App.WPF.Models;
 using Meldedex.App.WPF.ViewModels;
-using Meldedex.Device.Models.DeviceDataModels;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Meldedex.App.WPF.Helper;

@@ -12,7 +12,6 @@ using Meldedex.App.WPF.Views;
 using Meldedex.Common.Enums;
 using Meldedex.Common.Resources.Languages;
 using Meldedex.Logging;
-using Meldedex.Sdk.Extensions;
 using Meldedex.Sdk.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -48,7 +47,7 @@ namespace Meldedex.App.WPF.ViewModels
             SetQualityControlUsersInViewModels(qualityControlUsers);
             // Control tests stay disabled while the device reports a test in progress. Every other
             // status enables them.
-            IsQualityControlEnabled = deviceStatus != QCStatus.InProgress;
+            IsQualityControlEnabled = deviceStatus != QCStatus.Disabled;
         }
 
         public bool IsQualityControlEnabled { get; } 

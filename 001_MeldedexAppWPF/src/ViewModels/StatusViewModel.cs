@@ -71,6 +71,42 @@ namespace Meldedex.App.WPF.ViewModels
             set { SetProperty(ref _statusBarButtonVisibility, value); }
         }
 
+        private string? _valueDescription;
+
+        public string? ValueDescription
+        {
+            get => _valueDescription;
+            set { SetProperty(ref _valueDescription, value); }
+        }
+
+        private RelayCommand? _viewMoreCommand;
+
+        /// <summary>
+        /// Runs ViewMore when CanExecuteViewMore allows it.
+        /// </summary>
+        public RelayCommand ViewMoreCommand => _viewMoreCommand ??= new RelayCommand(ViewMore, CanExecuteViewMore);
+
+        /// <summary>
+        /// Details can be shown once the tile has a description.
+        /// </summary>
+        protected virtual bool CanExecuteViewMore()
+        {
+            return !string.IsNullOrEmpty(Description);
+        }
+
+        /// <summary>
+        /// Shows the tile's description, help link and support e-mail in the details window.
+        /// </summary>
+        protected virtual void ViewMore()
+        {
+            var window = new Views.DeviceDetailsView
+            {
+                DataContext = this,
+                Owner = Application.Current.MainWindow
+            };
+            window.ShowDialog();
+        }
+
         private bool _moreInfoButtonEnabled;
 
         public bool MoreInfoButtonEnabled

@@ -51,7 +51,7 @@ public partial class TestErrorViewModel : ViewModelBase
     {
         LoggerService.LogInfo("TestErrorView page loaded.");
 
-        _soundService.Play(SoundsEnum.ButtonClick);
+        _soundService.Play(SoundsEnum.TestFailure);
 
         var meldedex = _meldedexSdk.Meldedex;
         // The initial state comes from the ReadyForTest flag. Later updates come from

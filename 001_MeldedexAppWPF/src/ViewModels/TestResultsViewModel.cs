@@ -104,7 +104,7 @@ public partial class TestResultsViewModel : ViewModelBase
             timerRepeat.Start();
         }
 
-        _soundService.Play(SoundsEnum.SuccessToYou);
+        _soundService.Play(SoundsEnum.TestSuccess);
 
         // Each call to Initialize saves the result once, so calling it twice stores the test
         // twice.
@@ -117,7 +117,7 @@ public partial class TestResultsViewModel : ViewModelBase
         {
             
             LoggerService.LogDebug("TestResultsView - Quality Control test detected.");
-            _qualityControlService.SaveQualityControlTest(NavigationServiceContext.QCUserName, ScoreViewModel.OriginalScore, QualityControlTestType.Manual);
+            _qualityControlService.SaveQualityControlTest(NavigationServiceContext.QCUserName, ScoreViewModel.OriginalScore, QualityControlTestType.Positive);
             // This plain auto-property raises no change notification, so bindings only see the
             // value if they read it after Initialize.
             ShowUserManualPrompt = _qualityControlService.HaveTwoQualifiedUsersConsecutivelyFailed();

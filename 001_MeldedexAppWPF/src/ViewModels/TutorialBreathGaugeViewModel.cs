@@ -21,7 +21,7 @@ public class TutorialBreathGaugeViewModel : BreathGaugeViewModel
     /// the training type.
     /// </summary>
     public TutorialBreathGaugeViewModel(TestType testType, IMeldedexSdk meldedexSdk) 
-        : base(TestType.Tutorial, testType, meldedexSdk) 
+        : base(TestType.Training, testType, meldedexSdk) 
     {
     }
 
@@ -69,7 +69,7 @@ public class TutorialBreathGaugeViewModel : BreathGaugeViewModel
             }
 
             if (flowRate <= 1f && TrainingTimer.IsRunning == false)
-                GaugePrompt = GaugePromptEnum.TestBegins;
+                GaugePrompt = GaugePromptEnum.StartBlowing;
 
             if (TrainingTimer.IsRunning && TrainingTimer.Elapsed.Seconds < TestDuration)
             {
@@ -89,21 +89,21 @@ public class TutorialBreathGaugeViewModel : BreathGaugeViewModel
                 TimeRemaining = 0;
                 ElapsedMilliseconds = 0f;
                 GaugeData = 0f;
-                GaugePrompt = GaugePromptEnum.TestFinished;
+                GaugePrompt = GaugePromptEnum.StopBlowing;
 
                 if (HasEnoughInARow(_tutorialFlows))
                 {
-                    GaugePrompt = GaugePromptEnum.UserInRange;
+                    GaugePrompt = GaugePromptEnum.Goodjob;
                 }
                 else
                 {
                     // A failed attempt is labelled by its average flow. Example: samples 2, 3 and
                     // 3 average 2.67, which is below 3, so it counts as underflow.
-                    GaugePrompt = _tutorialFlows.Sum() / _tutorialFlows.Count < 3f ? GaugePromptEnum.UserUnderflow : GaugePromptEnum.UserOverflow;
+                    GaugePrompt = _tutorialFlows.Sum() / _tutorialFlows.Count < 3f ? GaugePromptEnum.ExhaleHarder : GaugePromptEnum.ExhaleSofter;
                 }
 
                 ShowStopSign = true;
-                SoundService.Instance.Play(SoundsEnum.Stop);
+                SoundService.Instance.Play(SoundsEnum.TestSuccess);
                 await Task.Delay(2000); //delay to display the stop sign/message, for tutorial display purposes
                 ShowStopSign = false;
                 ShowRetryButton = true;

@@ -71,7 +71,7 @@ public partial class TutorialViewModel : ViewModelBase
         _meldedexSdk = meldedexSdk;
         _navigationService = navigationService;
         // The gauge starts in Standard mode; TrainOnSixSecondTest switches it to Marathon.
-        BreathGauge = new TutorialBreathGaugeViewModel(TestType.Standard, meldedexSdk);
+        BreathGauge = new TutorialBreathGaugeViewModel(TestType.TenSecond, meldedexSdk);
         TutorialIndex = MinStepIndex;
         UpdateContent();
     }
@@ -87,7 +87,7 @@ public partial class TutorialViewModel : ViewModelBase
             // then.
             if (SetProperty(ref _trainOnSixSecondTest, value))
             {
-                BreathGauge.TutorialTestType = TrainOnSixSecondTest ? TestType.Marathon : TestType.Standard;
+                BreathGauge.TutorialTestType = TrainOnSixSecondTest ? TestType.SixSecond : TestType.TenSecond;
             }
         }
     }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Meldedex.App.WPF.Helpers;
 using Meldedex.App.WPF.ViewModels;
 
 namespace Meldedex.App.WPF.Views;

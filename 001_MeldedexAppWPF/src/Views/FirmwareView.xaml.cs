@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Windows.Threading;
 using System.Globalization;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using System.Collections.Generic;
 using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Controls;
@@ -53,7 +54,7 @@ namespace Meldedex.App.WPF.Views
                 {
                     ErrorPopUp.ShowError(I18N.LocalString("DeviceNotConnected"));
                 }
-                else if (MeldedexService.sdk.Meldedex.CheckDeviceBeforeTest() != Meldedex.Sdk.MeldedexError.Fen_Error_OK)
+                else if (MeldedexService.sdk.Meldedex.CheckDeviceBeforeTest() != Meldedex.Sdk.MeldedexState.Idle)
                 {
                     ErrorPopUp.ShowError(I18N.LocalString("DeviceNotReady"));
                 }
@@ -87,7 +88,7 @@ namespace Meldedex.App.WPF.Views
                 ErrorPopUp.ShowError(I18N.LocalString("DeviceNotConnected"));
                 return;
             }
-            if (MeldedexService.sdk.Meldedex.CheckDeviceBeforeTest() != Meldedex.Sdk.MeldedexError.Fen_Error_OK)
+            if (MeldedexService.sdk.Meldedex.CheckDeviceBeforeTest() != Meldedex.Sdk.MeldedexState.Idle)
             {
                 ErrorPopUp.ShowError(I18N.LocalString("DeviceNotReady"));
                 return;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Meldedex.DataAccess.Sqlite;
 using Meldedex.Logging;
 using Meldedex.App.WPF.ViewModels;
 

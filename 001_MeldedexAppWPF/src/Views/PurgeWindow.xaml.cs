@@ -82,7 +82,7 @@ public partial class PurgeWindow
         // Check the device state to see if purge is complete
         var deviceState = MeldedexService.sdk.Meldedex?.CheckDeviceBeforeTest();
         // A missing device gives null, which never equals IdleReady, so polling continues.
-        var isPurgeComplete = deviceState == MeldedexState.IdleReady;
+        var isPurgeComplete = deviceState == MeldedexState.Idle;
         if (isPurgeComplete)
         {
             animationTimer.Stop();

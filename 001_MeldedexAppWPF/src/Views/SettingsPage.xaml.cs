@@ -16,6 +16,6 @@ public partial class SettingsPage
 
         // Shares the navigation and pop-up singletons and the SDK handle. Only the quality-control
         // service is new per page.
-        DataContext = new SettingsViewModel(NavigationService.Instance, MeldedexService.sdk, ErrorPopUpService.Instance, new QualityControlService());
+        DataContext = new SettingsViewModel(Services.Navigation.NavigationService.Instance, MeldedexService.sdk, ErrorPopUpService.Instance, new QualityControlService());
     }
 }

@@ -58,7 +58,7 @@ namespace Meldedex.App.WPF.Services.Cache
             DomainQCDevice qcDevice = new()
             {
                 SerialNumber = serialNumber,
-                QCStatus = QCStatus.NotSupported
+                QCStatus = QCStatus.Disabled
             };
             _qcDeviceDao.Create(qcDevice);
             _devices.Add(serialNumber, qcDevice);

@@ -88,7 +88,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
                 if (!includeNegativeTests)
                 {
                     // The whole test table is read again for each user and filtered in memory.
-                    tests = _qcUserTestDao.FindAll().Where(x => x.UserId == userId && x.TestType == QualityControlTestType.QCTest).ToList();
+                    tests = _qcUserTestDao.FindAll().Where(x => x.UserId == userId && x.TestType == QualityControlTestType.Positive).ToList();
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             {
                 DeviceId = qcDevice.Id,
                 DateCreated = DateTime.Now,
-                Status = QualityControlUserStatus.New
+                Status = QualityControlUserStatus.ConditionallyQualified
             };
             int rows = _qcUserDao.Create(qcUser);
             return rows;
@@ -233,7 +233,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             if (qcUser.Status != QualityControlUserStatus.Qualified)
             {
                 // This list includes the test just created above.
-                var qcUserTests = _qcUserTestDao.FindAll().Where(x => x.UserId == qcUser.Id && x.TestType == QualityControlTestType.QCTest).ToList();
+                var qcUserTests = _qcUserTestDao.FindAll().Where(x => x.UserId == qcUser.Id && x.TestType == QualityControlTestType.Positive).ToList();
 
                 IQCTestAnalyzer testAnalyzer = new QCTestAnalyzer();
                 QualityControlUserStatus newQcUserStatus = testAnalyzer.GetQCUserStatus(qcUserTests);
@@ -250,7 +250,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             // Only QCTest results from qualified users move the device's QC validity period: a
             // pass extends it, anything else resets it. A user who qualified with this very test
             // also counts, because Status was updated above.
-            if (qcUser.Status == QualityControlUserStatus.Qualified && testType == QualityControlTestType.QCTest)
+            if (qcUser.Status == QualityControlUserStatus.Qualified && testType == QualityControlTestType.Positive)
             {
                 if (qcTestResult == TestResult.Pass)
                 {
@@ -280,7 +280,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             // Despite its name, this value is the start of today.
             var dayBeforeToday = DateTime.Today;
             var dayEndToday = DateTime.Today.AddDays(1);
-            var qcTestAmountForToday = _qcUserTestDao.FindAll().Count(x => x.TestType == QualityControlTestType.QCTest &&
+            var qcTestAmountForToday = _qcUserTestDao.FindAll().Count(x => x.TestType == QualityControlTestType.Positive &&
                                                                            x.DeviceId == deviceId &&
                                                                            x.TestDateTime >= dayBeforeToday &&
                                                                            x.TestDateTime <= dayEndToday);
@@ -294,7 +294,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
         public bool IsTimeToConductNextQualityControlTest(string qcUserName)
         {
             QCUser user = GetQCUserByName(qcUserName);
-            var maxDateTimeTest = _qcUserTestDao.FindAll().Where(x => x.UserId == user.Id && x.TestType == QualityControlTestType.QCTest).MaxBy(x => x.TestDateTime);
+            var maxDateTimeTest = _qcUserTestDao.FindAll().Where(x => x.UserId == user.Id && x.TestType == QualityControlTestType.Positive).MaxBy(x => x.TestDateTime);
             if (maxDateTimeTest == null)
             {
                 return true;
@@ -313,7 +313,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             //if no device or serial number
             if (MeldedexService.sdk.Meldedex == null)
             {
-                return QCStatus.Error;
+                return QCStatus.Disabled;
             }
 
             MeldedexProperties properties = MeldedexService.sdk.Meldedex.Properties;
@@ -321,13 +321,13 @@ namespace Meldedex.App.WPF.Services.QualityControl
             string? serialNumber = properties.SerialNumber;
             if (serialNumber == null)
             {
-                return QCStatus.Error;
+                return QCStatus.Disabled;
             }
 
             QCStatus? qcStatus = properties.QCStatus;
             if (qcStatus is null)
             {
-                return QCStatus.Error;
+                return QCStatus.Disabled;
             }
 
             DomainQCDevice qcDevice = QCDeviceCacheService.Instance.GetDeviceBySerialNumber(serialNumber);
@@ -382,7 +382,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             {
                 LoggerService.LogInfo("Quality Control setting updated successfully.");
                 DomainQCDevice qcDevice = QCDeviceCacheService.Instance.GetDeviceBySerialNumber(meldedex.Properties.SerialNumber);
-                QCStatus latestStatus = enableQc ? GetDeviceStatus() : QCStatus.Error;
+                QCStatus latestStatus = enableQc ? GetDeviceStatus() : QCStatus.Disabled;
                 qcDevice.QCStatus = latestStatus;
                 _qcDeviceDao.Update(qcDevice);
                 await meldedex.UpdateDeviceInfo();
@@ -419,7 +419,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             }
 
             IEnumerable<int> qualifiedUserIds = qualifiedUsers.Select(x => x.Id);
-            List<QCUserTest> qualifiedUsersTests = _qcUserTestDao.FindAll().Where(x => qualifiedUserIds.Contains(x.UserId) && x.TestType == QualityControlTestType.QCTest)
+            List<QCUserTest> qualifiedUsersTests = _qcUserTestDao.FindAll().Where(x => qualifiedUserIds.Contains(x.UserId) && x.TestType == QualityControlTestType.Positive)
                 .OrderByDescending(x => x.TestDateTime).ToList();
             if (qualifiedUsersTests.Count < 2)
             {

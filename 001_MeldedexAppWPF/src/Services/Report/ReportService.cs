@@ -3,6 +3,7 @@ namespace Meldedex.App.WPF.Services.Report;
 using System;
 using System.Windows;
 using System.Windows.Documents;
+using System.Windows.Markup;
 using Controls;
 using Logging;
 using ViewModels;
@@ -53,7 +54,7 @@ public static class ReportService
             {
                 DataContext = viewModel
             });
-            pageContent.AddChild(page);
+            ((IAddChild)pageContent).AddChild(page);
             doc.Pages.Add(pageContent);
 
             LoggerService.LogInfo("Previewing report");

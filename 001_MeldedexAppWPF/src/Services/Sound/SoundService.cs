@@ -264,16 +264,16 @@ public class SoundService : ISoundService
         // The bounds 2.8 and 3.2 themselves count as optimal.
         if (gaugeData < optimalLow)
         {
-            seToPlay = SoundsEnum.BadSoundLow;
+            seToPlay = SoundsEnum.Low;
         }
         else if (gaugeData > optimalHigh)
         {
-            seToPlay = SoundsEnum.BadSoundHigh;
+            seToPlay = SoundsEnum.High;
         }
         else
         {
             // In-band readings are silent unless the PlayGreenSound setting is on.
-            seToPlay = Settings.Default.PlayGreenSound ? SoundsEnum.GoodSound : SoundsEnum.None;
+            seToPlay = Settings.Default.PlayGreenSound ? SoundsEnum.Mid : SoundsEnum.None;
         }
 
         return seToPlay;

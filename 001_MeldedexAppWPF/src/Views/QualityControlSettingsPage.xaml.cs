@@ -6,17 +6,17 @@ using Meldedex.App.WPF.ViewModels;
 namespace Meldedex.App.WPF.Views;
 
 /// <summary>
-/// Interaction logic for QualityControlSettingsView.xaml
+/// Interaction logic for QualityControlSettingsPage.xaml
 /// </summary>
-public partial class QualityControlSettingsView
+public partial class QualityControlSettingsPage
 {
-    public QualityControlSettingsView()
+    public QualityControlSettingsPage()
     {
         InitializeComponent();
 
         // A new QualityControlService is created for each instance of this view.
         DataContext = new QualityControlSettingsViewModel(new QualityControlService());
 
-        LoggerService.LogDebug("QualityControlSettingsView initialized.");
+        LoggerService.LogDebug("QualityControlSettingsPage initialized.");
     }
 }

@@ -7,12 +7,12 @@ using System.Windows.Controls;
 
 namespace Meldedex.App.WPF.Views;
 
-public partial class PastResultsView
+public partial class PastResultsPage
 {
-    public PastResultsView()
+    public PastResultsPage()
     {
         InitializeComponent();
-        LoggerService.LogDebug("PastResultsView initialized.");
+        LoggerService.LogDebug("PastResultsPage initialized.");
         DataContext = new PastResultsViewModel();
     }
 

@@ -8,9 +8,9 @@ using Meldedex.App.WPF.Services.Sound;
 
 namespace Meldedex.App.WPF.Views;
 
-public partial class QualityControlView
+public partial class QualityControlPage
 {
-    public QualityControlView()
+    public QualityControlPage()
     {
         InitializeComponent();
 
@@ -20,6 +20,6 @@ public partial class QualityControlView
             new QualityControlService(),
             ErrorPopUpService.Instance,
             MeldedexService.sdk,
-            NavigationService.Instance);
+            Services.Navigation.NavigationService.Instance);
     }
 }
