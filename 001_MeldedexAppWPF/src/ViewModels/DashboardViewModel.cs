@@ -6,6 +6,7 @@ using CommunityToolkit.Mvvm.Input;
 using Meldedex.App.WPF.Controls;
 using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Services.Navigation;
+using Meldedex.App.WPF.Views;
 using Meldedex.Common.Resources.Languages;
 using Meldedex.Device.Windows;
 using Meldedex.Logging;
@@ -151,7 +152,10 @@ public class DashboardViewModel : ViewModelBase
         ScoreService.ResetForTest();
 
         if (_meldedexSdk.Meldedex.CheckDeviceBeforeTest() == MeldedexState.Purging)
+        {
+            new PurgeWindow { Owner = Application.Current.MainWindow }.ShowDialog();
             return;
+        }
 
         _meldedexSdk.Meldedex.UpdateDeviceInfo();
 
