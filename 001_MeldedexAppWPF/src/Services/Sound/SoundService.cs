@@ -19,7 +19,16 @@ public class SoundService : ISoundService
 
     private SoundService() { }
 
-    public static ISoundService Instance { get; internal set; } = new SoundService();
+    private static ISoundService? _instance;
+
+    /// <summary>
+    /// Built on first use, so a replacement set beforehand never creates the media players' owner.
+    /// </summary>
+    public static ISoundService Instance
+    {
+        get => _instance ??= new SoundService();
+        internal set => _instance = value;
+    }
 
     private const double MinimumVolumeLevel = 0.10;
 
