@@ -159,11 +159,10 @@ public partial class DeviceInfoViewModel : ViewModelBase
                     message += I18N.FormattedString("DeviceUnderXDays", e.Meldedex.Properties.DeviceDaysUntilExpiration) + "\n";
                 }
 
-                // An empty message means nothing is near a limit, so no popup appears, yet the
-                // notification is still marked as treated.
-                if (message != "") Controls.ErrorPopUp.ShowError(message);
-
+                // Marked as treated before the popup, which waits for the user, so updates that
+                // arrive meanwhile show no second popup. An empty message shows none at all.
                 e.Meldedex.OnConnectNotificationTreated = true;
+                if (message != "") Controls.ErrorPopUp.ShowError(message);
             }
         }
     }
