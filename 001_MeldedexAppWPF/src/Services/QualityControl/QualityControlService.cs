@@ -306,7 +306,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
 
         /// <summary>
         /// Copies the device's reported QC status onto its cached QC device row and saves it.
-        /// Returns Error without touching the database if the device, serial or status is missing.
+        /// Returns Disabled without touching the database if the device, serial or status is missing.
         /// </summary>
         public QCStatus GetDeviceStatus()
         {
@@ -365,7 +365,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
 
         /// <summary>
         /// The stored status changes only after the device accepts the toggle. Enabling re-reads
-        /// the status from the device, which also saves it. Disabling stores Error. Device info is
+        /// the status from the device, which also saves it. Disabling stores Disabled. Device info is
         /// refreshed last.
         /// </summary>
         public async Task<bool> ToggleQCStatus(bool enableQc)
