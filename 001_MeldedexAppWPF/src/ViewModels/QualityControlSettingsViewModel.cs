@@ -11,6 +11,7 @@ using Meldedex.App.WPF.Controls;
 using Meldedex.App.WPF.Models;
 using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Services.Navigation;
+using Meldedex.App.WPF.Services.PopUp;
 using Meldedex.App.WPF.Services.QualityControl;
 using Meldedex.App.WPF.ViewModels;
 using Meldedex.App.WPF.Views;
@@ -197,7 +198,7 @@ public partial class QualityControlSettingsViewModel : ViewModelBase
         //Checks if any test by the user is conducted on the same day
         if (resultTestsForSelectedUser.Any(x => x.TestDateTime.Date == DateTime.Today))
         {
-            ErrorPopUp.ShowError(I18N.LocalString("CannotDeleteQcUser"));
+            ErrorPopUpService.Instance.ShowError(I18N.LocalString("CannotDeleteQcUser"));
         }
         else
         {
@@ -253,7 +254,7 @@ public partial class QualityControlSettingsViewModel : ViewModelBase
             //Checks if any test on the device is conducted on the same day
             if (resultTestsForSelectedDevice != null && resultTestsForSelectedDevice.Any(x => x.TestDateTime.Date == DateTime.Today))
             {
-                ErrorPopUp.ShowError(I18N.LocalString("CannotDeleteQcDevice"));
+                ErrorPopUpService.Instance.ShowError(I18N.LocalString("CannotDeleteQcDevice"));
             }
             else
             {
@@ -283,7 +284,7 @@ public partial class QualityControlSettingsViewModel : ViewModelBase
 
         // Tests done today, by local date, cannot be deleted.
         if (selectedTest.TestDateTime.Date == DateTime.Today)
-            ErrorPopUp.ShowError(I18N.LocalString("CannotDeleteQcTest"));
+            ErrorPopUpService.Instance.ShowError(I18N.LocalString("CannotDeleteQcTest"));
         else
         {
             try

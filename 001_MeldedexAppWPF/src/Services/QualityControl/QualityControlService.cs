@@ -168,9 +168,9 @@ namespace Meldedex.App.WPF.Services.QualityControl
         }
 
         /// <summary>
-        /// Uses a fresh DbSelector rather than the injected DAO. The replacement record copies only
-        /// DateCreated, DeviceId and Id, so other fields such as Status take whatever
-        /// QCUser(username) gives them. Returns false when no user has this id.
+        /// Uses a fresh DbSelector rather than the injected DAO. The replacement record keeps the
+        /// user's creation date, device, status and target score. Returns false when no user has
+        /// this id.
         /// </summary>
         public bool UpdateQualityControlUserUsername(int id, string username)
         {
@@ -183,6 +183,8 @@ namespace Meldedex.App.WPF.Services.QualityControl
             {
                 DateCreated = user.DateCreated,
                 DeviceId = user.DeviceId,
+                Status = user.Status,
+                TargetTestScore = user.TargetTestScore,
                 Id = id
             };
             return qcUserDao.Update(qcUser);
