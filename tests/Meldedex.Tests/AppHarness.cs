@@ -1,5 +1,6 @@
 using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Services.Cache;
+using Meldedex.App.WPF.Services.Results;
 
 namespace Meldedex.Tests;
 
@@ -14,6 +15,7 @@ public sealed class AppHarness : IDisposable
         MeldedexService.Db = Database.Selector;
         DeviceCacheService.Instance = new DeviceCacheService(Database.Selector);
         QCDeviceCacheService.Instance = new QCDeviceCacheService(Database.Selector);
+        ResultsService.Instance = new ResultsService(Database.Selector);
         StandIn = new ConnectedStandIn(connect);
         MeldedexService.sdk = StandIn.Sdk;
     }
