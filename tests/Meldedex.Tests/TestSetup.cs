@@ -1,4 +1,8 @@
 using System.Runtime.CompilerServices;
+using Meldedex.App.WPF.Services.Navigation;
+using Meldedex.App.WPF.Services.PopUp;
+using Meldedex.App.WPF.Services.Sound;
+using Meldedex.Common.Enums;
 using Meldedex.Device;
 using Meldedex.Logging;
 using Meldedex.Sdk;
@@ -53,4 +57,36 @@ public sealed class ConnectedStandIn
     }
 
     public bool Received(params byte[] command) => Device.Commands.Any(c => c.SequenceEqual(command));
+}
+
+/// <summary>
+/// Records navigation, sounds and error pop-ups in place of the WPF frame, media player and windows.
+/// </summary>
+internal sealed class RecordingScreens : INavigationService, ISoundService, IErrorPopUpService
+{
+    public List<string> Pages { get; } = new();
+
+    public List<string> Errors { get; } = new();
+
+    public void ShowError(string message, string title) => Errors.Add(message);
+
+    public void ShowError(string message) => Errors.Add(message);
+
+    public void GoTo(string view) => Pages.Add(view);
+
+    public void GoToBreathTest(TestType testType) => Pages.Add($"BreathTest:{testType}");
+
+    public void Refresh()
+    {
+    }
+
+    public void Play(SoundsEnum se)
+    {
+    }
+
+    public void Play(float gaugeData)
+    {
+    }
+
+    public bool StopAll() => true;
 }

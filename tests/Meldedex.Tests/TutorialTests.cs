@@ -1,36 +1,8 @@
-using Meldedex.App.WPF.Services.Navigation;
 using Meldedex.App.WPF.Services.Sound;
 using Meldedex.App.WPF.ViewModels;
-using Meldedex.Common.Enums;
 using Meldedex.Sdk;
 
 namespace Meldedex.Tests;
-
-/// <summary>
-/// Records navigation and sounds in place of the WPF frame and media player.
-/// </summary>
-internal sealed class RecordingScreens : INavigationService, ISoundService
-{
-    public List<string> Pages { get; } = new();
-
-    public void GoTo(string view) => Pages.Add(view);
-
-    public void GoToBreathTest(TestType testType) => Pages.Add($"BreathTest:{testType}");
-
-    public void Refresh()
-    {
-    }
-
-    public void Play(SoundsEnum se)
-    {
-    }
-
-    public void Play(float gaugeData)
-    {
-    }
-
-    public bool StopAll() => true;
-}
 
 public class TutorialTests
 {
