@@ -122,7 +122,12 @@ public class StandInDevice : IDevice
                 break;
             case Logs:
                 _sendingLogs = payload[0] == 1;
-                if (_sendingLogs) _ = SendLogsAsync();
+                if (!_sendingLogs) break;
+                // Each line goes out only while the download has not been stopped.
+                foreach (var line in LogLines)
+                {
+                    Notify(MeldedexUuids.DebugMessageCharacteristic, Encoding.UTF8.GetBytes(line), () => _sendingLogs);
+                }
                 break;
             default:
                 return Task.FromResult(false);
@@ -193,27 +198,23 @@ public class StandInDevice : IDevice
             Item(0x08, BitConverter.GetBytes(QCHours)), Item(0x09, BitConverter.GetBytes(TotalTests))));
     }
 
-    private async Task SendLogsAsync()
-    {
-        foreach (var line in LogLines)
-        {
-            if (!_sendingLogs) return;
-            await Notify(MeldedexUuids.DebugMessageCharacteristic, Encoding.UTF8.GetBytes(line));
-        }
-    }
-
     /// <summary>
     /// Raises the notification on another thread, after those queued before it, as the radio
-    /// would.
+    /// would; one with a condition goes out only if the condition still holds then.
     /// </summary>
-    private Task Notify(Guid characteristic, byte[] data)
+    private void Notify(Guid characteristic, byte[] data, Func<bool>? stillWanted = null)
     {
         lock (_queueLock)
         {
             _delivered = _delivered.ContinueWith(
-                _ => NotificationReceived?.Invoke(this, new DeviceNotificationEventArgs(characteristic, data)),
+                _ =>
+                {
+                    if (stillWanted?.Invoke() ?? true)
+                    {
+                        NotificationReceived?.Invoke(this, new DeviceNotificationEventArgs(characteristic, data));
+                    }
+                },
                 TaskScheduler.Default);
-            return _delivered;
         }
     }
 

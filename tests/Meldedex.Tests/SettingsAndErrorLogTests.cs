@@ -4,6 +4,7 @@ using Meldedex.App.WPF.Services.BreatheTest;
 using Meldedex.App.WPF.Services.QualityControl;
 using Meldedex.App.WPF.ViewModels;
 using Meldedex.Common.Enums;
+using Meldedex.Common.Resources.Languages;
 
 namespace Meldedex.Tests;
 
@@ -67,7 +68,7 @@ public class SettingsAndErrorLogTests
     }
 
     [Fact]
-    public void UnitChoice_IsSavedInSettings()
+    public void UnitAndLanguageChoices_AreKept()
     {
         using var db = new TempDatabase();
         var screens = new RecordingScreens();
@@ -77,6 +78,10 @@ public class SettingsAndErrorLogTests
             settings.TemperatureUnit = "FAHRENHEIT";
             settings.PressureUnit = "METRIC";
             Assert.Equal(("FAHRENHEIT", "METRIC"), (Settings.Default.TemperatureUnit, Settings.Default.PressureUnit));
+
+            settings.Language = "de-DE";
+            Assert.Equal("en-US", settings.Language);
+            Assert.Equal("Exit", I18N.LocalString("Exit"));
         }
         finally
         {
