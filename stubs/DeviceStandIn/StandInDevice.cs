@@ -157,6 +157,8 @@ public class StandInDevice : IDevice
         ReportBreathStatus(0x05);
         Notify(MeldedexUuids.BreathManeuverCharacteristic, Payload(Item(0x30, 0x07), Item(0x33, BitConverter.GetBytes(score))));
         TotalTests++;
+        // A completed test spends a credit; a time licence (-1) has none to spend.
+        if (Credits > 0) Credits--;
         ReportBreathStatus(0x01);
         ReportBreathStatus(0x02);
     }

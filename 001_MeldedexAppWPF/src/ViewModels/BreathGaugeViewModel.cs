@@ -302,6 +302,7 @@ public class BreathGaugeViewModel : ViewModelBase
             NavigationServiceContext.Error_code = errorInfo.ErrorCode;
             NavigationServiceContext.Error_message = errorInfo.ErrorMessage;
             NavigationServiceContext.IsErrorOccurred = true;
+            NavigationServiceContext.TestType = TestType;
 
 
             Application.Current.Dispatcher.Invoke(NavigateToEndTestView);
@@ -318,8 +319,7 @@ public class BreathGaugeViewModel : ViewModelBase
         else
         {
             GaugeData = 0;
-            if (MeldedexSdk.Meldedex != null)
-                MeldedexSdk.Meldedex.TestFlowRate -= CurrentMeldedex_TestFlowRate;
+            UnsubscribeFromMeldedexEvents();
 
 
             SoundService.Instance.StopAll();

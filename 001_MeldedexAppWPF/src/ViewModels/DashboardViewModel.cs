@@ -139,7 +139,8 @@ public class DashboardViewModel : ViewModelBase
         Properties: { BatteryLevel: >= 5 } or { IsCharging: true }
     } && _meldedexSdk.Meldedex.CheckDeviceBeforeTest() != MeldedexState.Purging;
 
-    private bool CanStartTest() => _meldedexSdk.Meldedex?.CanPerformTests() ?? false;
+    private bool CanStartTest() => _meldedexSdk.Meldedex is { } meldedex
+        && (meldedex.CanPerformTests() || meldedex.CheckDeviceBeforeTest() == MeldedexState.Purging);
 
     private void OnTestButtonClicked(TestType testType)
     {

@@ -164,7 +164,7 @@ public partial class TutorialViewModel : ViewModelBase
         // gauge.
         if (TutorialIndex == MaxStepIndex && _meldedexSdk.Meldedex != null)
         {
-            BreathGauge.StartTest();
+            BreathGauge.RetryCommand.Execute(null);
             LoggerService.LogInfo("Tutorial - Setting test type to Training at step 4.");
         }
     }

@@ -14,6 +14,8 @@ namespace Meldedex.App.WPF.Views
 
             // The XAML sets no DataContext, so each Tutorial page gets its own view model here.
             DataContext = new TutorialViewModel(MeldedexService.sdk, Services.Navigation.NavigationService.Instance);
+            // A gauge left subscribed would react to the flow of a later test.
+            Unloaded += (_, _) => ((TutorialViewModel)DataContext).BreathGauge.Reset();
 
             LoggerService.LogDebug("Tutorial page initialized.");
         }
