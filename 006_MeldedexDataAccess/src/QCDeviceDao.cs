@@ -4,8 +4,8 @@ using LiteDB;
 namespace Meldedex.DataAccess;
 
 /// <summary>
-/// Quality-control devices live in the "qcdevice" collection; deleting one also deletes its check
-/// results.
+/// Quality-control devices live in the "qcdevice" collection; deleting one also deletes its users
+/// and check results.
 /// </summary>
 public class QCDeviceDao : IDao<DomainQCDevice>
 {
@@ -48,8 +48,8 @@ public class QCDeviceDao : IDao<DomainQCDevice>
 
 	public bool Delete(int id)
 	{
-		// Check results are removed first, each through its own connection, so a failure part way
-		// leaves some results deleted and the device kept.
+		// Users and check results are removed first, each through its own connection, so a failure
+		// part way leaves some of them deleted and the device kept.
 		DeleteDeviceTests(id);
 
 		using var db = new LiteDatabase(_connectionString);
@@ -74,6 +74,13 @@ public class QCDeviceDao : IDao<DomainQCDevice>
 		foreach (var x in userTest)
 		{
 			qcUserTestDao.Delete(x.Id);
+		}
+
+		// A user of a deleted device could no longer be listed; its tests go with it.
+		var qcUserDao = dbSelector.QCUserDao;
+		foreach (var user in qcUserDao.FindAll().Where(x => x.DeviceId == id))
+		{
+			qcUserDao.Delete(user.Id);
 		}
 	}
 

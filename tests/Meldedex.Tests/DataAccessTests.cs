@@ -1,3 +1,4 @@
+using Meldedex.App.WPF.Services.QualityControl;
 using Meldedex.Common.Domain;
 using Meldedex.Common.Enums;
 
@@ -39,24 +40,27 @@ public class DataAccessTests
     }
 
     [Fact]
-    public void DeletingAUserOrDevice_DeletesItsQcTests()
+    public void DeletingAUserOrDevice_DeletesItsQcUsersAndTests()
     {
         using var db = new TempDatabase();
         var deviceId = db.Selector.QCDeviceDao.Create(new DomainQCDevice { SerialNumber = "SN1", QCStatus = QCStatus.Valid });
         var otherDeviceId = db.Selector.QCDeviceDao.Create(new DomainQCDevice { SerialNumber = "SN2" });
         var userId = db.Selector.QCUserDao.Create(new QCUser("anna") { DeviceId = deviceId });
         var otherUserId = db.Selector.QCUserDao.Create(new QCUser("ben") { DeviceId = otherDeviceId });
+        var cleoId = db.Selector.QCUserDao.Create(new QCUser("cleo") { DeviceId = deviceId });
         var tests = db.Selector.QCUserTestDao;
         tests.Create(new QCUserTest { UserId = userId, DeviceId = deviceId, Score = 20 });
         tests.Create(new QCUserTest { UserId = otherUserId, DeviceId = deviceId, Score = 21 });
         tests.Create(new QCUserTest { UserId = otherUserId, DeviceId = otherDeviceId, Score = 22 });
+        tests.Create(new QCUserTest { UserId = cleoId, DeviceId = otherDeviceId, Score = 23 });
 
         Assert.Equal("anna", db.Selector.QCUserDao.FindById(userId)!.UserName);
         Assert.True(db.Selector.QCUserDao.Delete(userId));
-        Assert.Equal(new[] { 21, 22 }, tests.FindAll().Select(t => t.Score).OrderBy(s => s));
+        Assert.Equal(new[] { 21, 22, 23 }, tests.FindAll().Select(t => t.Score).OrderBy(s => s));
 
         Assert.True(db.Selector.QCDeviceDao.Delete(deviceId));
         Assert.Equal(22, tests.FindAll().Single().Score);
         Assert.Equal("SN2", db.Selector.QCDeviceDao.FindAll().Single().SerialNumber);
+        Assert.Equal("ben", new QualityControlService(db.Selector).GetQualityControlUsersAndTests().Single().QualityControlUserName);
     }
 }

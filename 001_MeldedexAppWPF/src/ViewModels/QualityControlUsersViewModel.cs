@@ -136,8 +136,14 @@ namespace Meldedex.App.WPF.ViewModels
         {
             LoggerService.LogInfo("Add User button clicked.");
 
-            // The daily limit is checked before the dialog opens, so staff are not asked for a
-            // name that cannot be tested.
+            // The device and the daily limit are checked before the dialog opens, so staff are not
+            // asked for a name that cannot be tested.
+            if (_meldedexSdk.Meldedex == null)
+            {
+                _errorPopUp.ShowError(I18N.LocalString("DeviceNotReadyYet"));
+                return;
+            }
+
             if (_qcService.MaxDailyQualityControlTestsReached())
             {
                 _errorPopUp.ShowError(I18N.LocalString("MaxQCTestsReached"));
@@ -166,6 +172,16 @@ namespace Meldedex.App.WPF.ViewModels
         {
             LoggerService.LogInfo("User Test Details button clicked.");
 
+            var meldedex = _meldedexSdk.Meldedex;
+            var qcErrorString = string.Empty;
+            // A missing device is reported first: the daily-limit check reads the connected device.
+            if (meldedex == null)
+            {
+                _errorPopUp.ShowError(I18N.LocalString("DeviceNotReadyYet"));
+                _navigationService.Refresh();
+                return;
+            }
+
             // StartQcTest also runs directly from each row, so it repeats the daily-limit check
             // instead of relying on AddUser's.
             if (_qcService.MaxDailyQualityControlTestsReached())
@@ -185,15 +201,8 @@ namespace Meldedex.App.WPF.ViewModels
                 return;
             }
 
-            var meldedex = _meldedexSdk.Meldedex;
-            var qcErrorString = string.Empty;
-            // The checks run in order and only the first failure is reported. Readiness is checked
-            // first so a missing device never reaches the Properties reads.
-            if (meldedex == null)
-            {
-                qcErrorString = I18N.LocalString("DeviceNotReadyYet");
-            }
-            else if (!meldedex.ReadyForTest)
+            // The checks run in order and only the first failure is reported.
+            if (!meldedex.ReadyForTest)
             {
                 qcErrorString = I18N.LocalString("DeviceNotReadyYet");
             }

@@ -23,6 +23,7 @@ public partial class TestResultsViewModel : ViewModelBase
     /// </summary>
     private bool _readyForTest;
     private bool _canRetry;
+    private bool _showUserManualPrompt;
     private readonly IBreathTestService _testService;
     private readonly IQualityControl _qualityControlService;
     private readonly ISoundService _soundService;
@@ -51,7 +52,11 @@ public partial class TestResultsViewModel : ViewModelBase
         set { SetProperty(ref _canRetry, value); }
     }
 
-    public bool ShowUserManualPrompt { get; private set; }
+    public bool ShowUserManualPrompt
+    {
+        get { return _showUserManualPrompt; }
+        private set { SetProperty(ref _showUserManualPrompt, value); }
+    }
 
     /// <summary>
     /// A QC test is one started with a QC user name set in the navigation context; the exit target
@@ -118,8 +123,6 @@ public partial class TestResultsViewModel : ViewModelBase
             
             LoggerService.LogDebug("TestResultsView - Quality Control test detected.");
             _qualityControlService.SaveQualityControlTest(NavigationServiceContext.QCUserName, ScoreViewModel.OriginalScore, QualityControlTestType.Positive);
-            // This plain auto-property raises no change notification, so bindings only see the
-            // value if they read it after Initialize.
             ShowUserManualPrompt = _qualityControlService.HaveTwoQualifiedUsersConsecutivelyFailed();
             LoggerService.LogDebug("TestResultsView - Quality Control test results saved to database.");
         }
