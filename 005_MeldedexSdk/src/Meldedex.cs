@@ -195,8 +195,8 @@ namespace Meldedex.Sdk
             return ReadyForTest
                 && !NOSensorErrorOnConnect
                 && hasCredits
-                && Properties.SensorDaysUntilExpiration != 0
-                && Properties.DeviceDaysUntilExpiration != 0
+                && Properties.SensorDaysUntilExpiration > 0
+                && Properties.DeviceDaysUntilExpiration > 0
                 && batteryOk;
         }
 

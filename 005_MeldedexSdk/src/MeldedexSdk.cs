@@ -8,7 +8,8 @@ namespace Meldedex.Sdk;
 
 /// <summary>
 /// Finds devices through the device manager, connects the first one found (when asked to) and
-/// tracks it as the current Meldedex until it disconnects.
+/// tracks it as the current Meldedex until it disconnects. When connecting automatically, it scans
+/// again after a disconnect or a failed connect.
 /// </summary>
 public class MeldedexSdk : IMeldedexSdk
 {
@@ -55,6 +56,7 @@ public class MeldedexSdk : IMeldedexSdk
         catch (Exception ex)
         {
             LoggerService.LogError(ex);
+            _deviceManager.StartDeviceScanning();
         }
     }
 
@@ -75,5 +77,6 @@ public class MeldedexSdk : IMeldedexSdk
         }
         Meldedex = null;
         Disconnected?.Invoke(this, EventArgs.Empty);
+        if (_connectAutomatically) _deviceManager.StartDeviceScanning();
     }
 }

@@ -65,7 +65,7 @@ public class SdkTests
     }
 
     [Fact]
-    public void CanPerformTests_NeedsCredits()
+    public void CanPerformTests_NeedsCreditsAndDaysLeft()
     {
         var standIn = new ConnectedStandIn();
         Assert.False(standIn.Meldedex.CanPerformTests());
@@ -73,6 +73,17 @@ public class SdkTests
         standIn.Device.SetCredits(3);
         Assert.True(standIn.Meldedex.UpdateCredit().Result);
         Assert.True(standIn.Meldedex.CanPerformTests());
+
+        standIn.Device.SensorDays = -1;
+        standIn.Meldedex.UpdateDeviceInfo().Wait();
+        standIn.Settle();
+        Assert.False(standIn.Meldedex.CanPerformTests());
+
+        standIn.Device.SensorDays = 1;
+        standIn.Device.DeviceDays = -1;
+        standIn.Meldedex.UpdateDeviceInfo().Wait();
+        standIn.Settle();
+        Assert.False(standIn.Meldedex.CanPerformTests());
 
         standIn.Device.SetCredits(-1, licenseDays: 0);
         standIn.Meldedex.UpdateCredit().Wait();
@@ -102,16 +113,19 @@ public class SdkTests
     }
 
     [Fact]
-    public void Disconnect_ClearsTheMeldedex()
+    public void Disconnect_ClearsTheMeldedexAndConnectsAgain()
     {
         var standIn = new ConnectedStandIn();
+        var first = standIn.Meldedex;
         var disconnected = false;
-        standIn.Sdk.Disconnected += (_, _) => disconnected = true;
+        standIn.Sdk.Disconnected += (_, _) => disconnected = standIn.Sdk.Meldedex == null && !standIn.Device.IsConnected;
 
         standIn.Manager.Disconnect();
+        standIn.Settle();
 
         Assert.True(disconnected);
-        Assert.Null(standIn.Sdk.Meldedex);
-        Assert.False(standIn.Device.IsConnected);
+        Assert.NotSame(first, standIn.Sdk.Meldedex);
+        Assert.True(standIn.Device.IsConnected);
+        Assert.Equal(standIn.Device.SerialNumber, standIn.Meldedex.Properties.SerialNumber);
     }
 }

@@ -24,6 +24,7 @@ public partial class DeviceInfoViewModel : ViewModelBase
         _meldedexSdk.Selected += OnMeldedexSdkUpdated;
         _meldedexSdk.Updated += OnMeldedexSdkUpdated;
         _meldedexSdk.CurrentMeldedexUpdated += OnMeldedexDeviceUpdated;
+        _meldedexSdk.Disconnected += (_, _) => Application.Current.Dispatcher.Invoke(UpdateDeviceInfo);
         UpdateDeviceInfo();
     }
 
@@ -144,8 +145,9 @@ public partial class DeviceInfoViewModel : ViewModelBase
                 }
 
                 // Low credits and device expiry warnings build up in the same message, so one
-                // popup can list several lines.
-                if (e.Meldedex.Properties.CreditsRemaining <= 50)
+                // popup can list several lines. A time licence has no credits to run low.
+                if (e.Meldedex.Properties.CreditsRemaining <= 50
+                    && e.Meldedex.Properties.CreditsRemaining != MeldedexProperties.SubscriptionLicenseCreditsFlag)
                 {
                     message += I18N.FormattedString("CreditsAtX", e.Meldedex.Properties.CreditsRemaining) + "\n";
                 }

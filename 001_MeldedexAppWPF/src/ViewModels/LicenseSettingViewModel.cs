@@ -87,10 +87,9 @@ public partial class LicenseSettingViewModel : ViewModelBase
                 // difference, for example 150 after minus 100 before gives 50 added.
                 creditsBefore = MeldedexService.sdk.Meldedex.Properties.CreditsRemaining ?? 0;
 
-                MeldedexService.sdk.Meldedex.SubmitLicense(toValidate);
-                // Handlers are attached only after SubmitLicense returns, so a response raised
-                // synchronously inside that call would be missed.
+                // Handlers are attached before SubmitLicense, so a fast response is not missed.
                 SubscribeToMeldedexEvents();
+                MeldedexService.sdk.Meldedex.SubmitLicense(toValidate);
             }
         }
     }

@@ -27,6 +27,8 @@ public partial class SettingsViewModel : ViewModelBase
         _meldedexSdk = meldedexSdk;
         _errorPopUpService = errorPopUpService;
         _qualityControlService = qualityControlService;
+        // The device's answer to a quality control switch arrives as an update after the command.
+        _meldedexSdk.CurrentMeldedexUpdated += (_, _) => OnPropertyChanged(nameof(IsQualityControlEnabled));
     }
 
     public List<string> Languages { get; } = new()
