@@ -2,6 +2,7 @@ using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Services.BreatheTest;
 using Meldedex.App.WPF.Services.QualityControl;
 using Meldedex.App.WPF.Services.Results;
+using Meldedex.App.WPF.ViewModels;
 using Meldedex.Common.Enums;
 using Meldedex.Sdk;
 
@@ -67,6 +68,20 @@ public class BreathTestJobTests
         var error = Assert.Single(app.Database.Selector.TestErrorDao.FindAll());
         Assert.Equal("Exhalation flow was too high.", error.ErrorMessage);
         Assert.Equal((45f, 101.325f, 22.5f), (error.Humidity, error.Pressure, error.Temperature));
+    }
+
+    [Fact]
+    public void ErrorPage_LoadsWithoutADevice()
+    {
+        using var app = new AppHarness(connect: false);
+        var screens = new RecordingScreens();
+        var errorPage = new TestErrorViewModel(MeldedexService.sdk!, screens, NewBreathTestService(), screens);
+
+        errorPage.Initialize();
+        errorPage.Unsubscribe();
+
+        Assert.False(errorPage.ReadyForTest);
+        Assert.Empty(app.Database.Selector.TestErrorDao.FindAll());
     }
 
     [Fact]

@@ -24,6 +24,12 @@ public partial class FishGauge : UserControl
         InitializeComponent();
         SizeChanged += FishGauge_SizeChanged;
         Loaded += FishGauge_Loaded;
+        // Pairs with Loaded, so each load holds one subscription and the view model does not keep
+        // an unloaded control alive.
+        Unloaded += (_, _) =>
+        {
+            if (_viewModel != null) _viewModel.PropertyChanged -= OnPropertyChanged;
+        };
     }
 
     private void FishGauge_Loaded(object sender, RoutedEventArgs e)

@@ -24,6 +24,7 @@ public partial class HourGlassPopup : UserControl
     private readonly DispatcherTimer _animationTimer;
     private int _currentFrameIndex;
     private GifBitmapDecoder _gifDecoder;
+    private DateTime _startTime;
 
     public HourGlassPopup()
     {
@@ -34,8 +35,8 @@ public partial class HourGlassPopup : UserControl
             Interval = TimeSpan.FromSeconds(0.25)
         };
         _animationTimer.Tick += AnimationTimer_Tick;
-        // With Recurring false, the first tick stops the timer and navigates to DashboardPage.
-        // AnimateGif still advances one frame on that tick.
+        // With Recurring false, the first tick after SecondsDuration stops the timer and navigates
+        // to DashboardPage. AnimateGif still advances one frame on that tick.
         _animationTimer.Tick += AnimateGif;
         IsVisibleChanged += HourGlassPopup_IsVisibleChanged;
 
@@ -90,12 +91,13 @@ public partial class HourGlassPopup : UserControl
 
     public void Start()
     {
+        _startTime = DateTime.Now;
         _animationTimer.Start();
     }
 
     /// <summary>
     /// Every stop navigates to DashboardPage, including the one triggered when the popup becomes
-    /// hidden.
+    /// hidden while the timer runs.
     /// </summary>
     public void Stop()
     {
@@ -105,15 +107,16 @@ public partial class HourGlassPopup : UserControl
 
     private void AnimationTimer_Tick(object sender, EventArgs e)
     {
-        if (!Recurring) Stop();
+        if (!Recurring && DateTime.Now - _startTime >= TimeSpan.FromSeconds(SecondsDuration)) Stop();
     }
 
     private void HourGlassPopup_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
-        // Timer state follows visibility: showing starts it and hiding stops it.
+        // Timer state follows visibility: showing starts it and hiding stops it, unless it has
+        // already stopped.
         if ((bool)e.NewValue)
             Start();
-        else
+        else if (_animationTimer.IsEnabled)
             Stop();
     }
 }

@@ -14,7 +14,7 @@ public class BreathManeuverFeedbackViewModel
 
     public BreathGaugeViewModel BreathGauge { get; }
 
-    public string BackgroundImage => BreathGauge.TestType == TestType.TenSecond
+    public string BackgroundImage => BreathGauge.TestDuration == 10
         ? "../Resources/Images/10s.png"
         : "../Resources/Images/6s.png";
     #endregion

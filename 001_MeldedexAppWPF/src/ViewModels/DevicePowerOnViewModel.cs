@@ -56,13 +56,15 @@ public class DevicePowerOnViewModel : ViewModelBase
 
     /// <summary>
     /// Whichever comes first, device selection or the timer reaching zero, calls Stop, which
-    /// removes both the timer handler and the SDK handlers so navigation happens only once.
+    /// removes both the timer handler and the SDK handlers so navigation happens only once. A
+    /// selection already queued when the timer stopped does nothing.
     /// </summary>
     private void OnMeldedexSelected(object sender, MeldedexEventArgs e)
     {
         Application.Current.Dispatcher.Invoke(
             () =>
             {
+                if (!_timer.IsEnabled) return;
                 Stop();
                 NavigateToDashboardPage();
             });

@@ -43,7 +43,7 @@ namespace Meldedex.App.WPF.ViewModels
             }
 
             //set the value and unit to display based on the selected setting
-            var value = $"{Math.Round(GetPressureInSettingsUnit(pressure)),1}";
+            var value = $"{Math.Round(GetPressureInSettingsUnit(pressure), 1)}";
             var unit = "";
 
             switch (Properties.Settings.Default.PressureUnit)

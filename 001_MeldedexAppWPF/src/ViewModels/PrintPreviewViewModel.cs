@@ -26,13 +26,13 @@ namespace Meldedex.App.WPF.ViewModels
         [RelayCommand]
         private void Save()
         {
-            // The filter shows all files, so an extension is only added through DefaultExt when
-            // the typed name has none.
+            // The filter shows PDF files only, and DefaultExt adds the extension to a typed name
+            // without it.
             var saveFileDialog = new SaveFileDialog
             {
                 AddExtension = true,
                 DefaultExt = ".pdf",
-                Filter = "PDF files (*.pdf)|*.*",
+                Filter = "PDF files (*.pdf)|*.pdf",
                 ValidateNames = true,
                 Title = I18N.LocalString("SaveToPdf"),
                 FileName = $"{"Meldedex Flo Report"} {DateTime.Now:yy-MM-dd-HH-mm-ss}",

@@ -43,9 +43,9 @@ public partial class TestErrorViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Each call saves the error to the database and adds another handler. Every call must be
-    /// paired with Unsubscribe, or updates run more than once and the handler keeps this view model
-    /// alive.
+    /// Each call saves the error to the database when a device is connected and adds another
+    /// handler. Every call must be paired with Unsubscribe, or updates run more than once and the
+    /// handler keeps this view model alive.
     /// </summary>
     public void Initialize()
     {
@@ -55,10 +55,12 @@ public partial class TestErrorViewModel : ViewModelBase
 
         var meldedex = _meldedexSdk.Meldedex;
         // The initial state comes from the ReadyForTest flag. Later updates come from
-        // CanPerformTests.
-        ReadyForTest = meldedex.ReadyForTest;
+        // CanPerformTests. With no current device, testing is reported as not ready.
+        ReadyForTest = meldedex?.ReadyForTest ?? false;
 
-        _testService.SaveTestErrorToDb();
+        // An error is saved against the connected device, so none is saved without one.
+        if (meldedex != null)
+            _testService.SaveTestErrorToDb();
 
         _meldedexSdk.CurrentMeldedexUpdated += MeldedexDeviceUpdated;
     }

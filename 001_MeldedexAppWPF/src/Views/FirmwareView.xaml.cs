@@ -150,7 +150,19 @@ namespace Meldedex.App.WPF.Views
 
                         if (saveFileDialog.ShowDialog() == true)
                         {
-                            File.WriteAllLines(saveFileDialog.FileName, logs);
+                            try
+                            {
+                                File.WriteAllLines(saveFileDialog.FileName, logs);
+                            }
+                            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+                            {
+                                // A file that cannot be written is reported, and the download
+                                // ends as on cancel.
+                                ErrorPopUp.ShowError(ex.Message);
+                                logs.Clear();
+                                LoadingImage.Visibility = Visibility.Hidden;
+                                return;
+                            }
                             // Cleared on both paths so the next download starts with only its own
                             // header and summary.
                             logs.Clear();

@@ -32,6 +32,12 @@ public partial class PurgeWindow
         // Handlers run in subscription order, so the purge check runs before the frame step.
         animationTimer.Tick += AnimateGif;
         Loaded += PurgeWindow_Loaded;
+        // However the window closes, both timers stop, so nothing polls the closed window.
+        Closed += (_, _) =>
+        {
+            animationTimer.Stop();
+            _countdownTimer.Stop();
+        };
 
         LoadGifImage();
 

@@ -46,6 +46,8 @@ public partial class QualityControlItemView
         var pngExporter = new PngExporter { Width = 500, Height = 300 };
         // OnLoad caching reads the whole image when the frame is created.
         pngExporter.Export(plotModel, memoryStream);
+        // The decoder reads from the current position, so it goes back to the start of the PNG.
+        memoryStream.Position = 0;
 
         // Create a WPF Image control
         var image = new Image
