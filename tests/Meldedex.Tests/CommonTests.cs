@@ -1,5 +1,7 @@
 using Meldedex.Common.Constants;
 using Meldedex.Common.Enums;
+using Meldedex.Common.Helpers;
+using System.Globalization;
 
 namespace Meldedex.Tests;
 
@@ -30,5 +32,21 @@ public class CommonTests
         Assert.Throws<ArgumentOutOfRangeException>(() => ((QCStatus)9).ToResourceString());
         Assert.Throws<ArgumentOutOfRangeException>(() => ((TestResult)9).ToResourceString());
         Assert.Throws<ArgumentOutOfRangeException>(() => ((QualityControlUserStatus)9).ToResourceString());
+    }
+
+    [Fact]
+    public void LangMgr_TakesTheDefaultLanguageOnTheInvariantCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            LangMgr.CurrentCultureName = string.Empty;
+            Assert.Equal("en-US", LangMgr.CurrentCultureName);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
