@@ -96,7 +96,7 @@ namespace Meldedex.Device
             {
                 //Inspired on the ANDROID DFU Code of NORDIC SEMICONDUCTORS / Android Libraries
                 //This code tries to get the higher MTU allowed to fill the BLE Packages fully with "firmware code" to improve transfer performance
-                GattSession gattSession = await GattSession.FromDeviceIdAsync(BluetoothDeviceId.FromId((device.NativeDevice as BluetoothLEDevice).DeviceId));
+                using GattSession gattSession = await GattSession.FromDeviceIdAsync(BluetoothDeviceId.FromId((device.NativeDevice as BluetoothLEDevice).DeviceId));
                 // Three bytes of each PDU go to the ATT write header. For example, with a 247-byte
                 // PDU chunks are 244 bytes; with 517 they are capped at 256.
                 int chunkSize = gattSession.MaxPduSize - 3 > F150_FLASH_PAGE_SIZE ? F150_FLASH_PAGE_SIZE : gattSession.MaxPduSize - 3;
@@ -147,7 +147,8 @@ namespace Meldedex.Device
                 await SendBaseAddr(UPLOAD_FINISHED);
 
                 //Transfer has finished, check status code and exit with Failure or Success messages
-                if (statusCode == READY_TO_RECEIVE_FILE)
+                // A device that confirms the reboot straight away has already completed the wait.
+                if (statusCode == READY_TO_RECEIVE_FILE || statusCode == REBOOT_CONFIRMED)
                 {
                     LoggerService.LogInfo("> Image Fully queued in Host - Waiting for BLE Transfer to finish.");
                     // Completes on the device's next recognised status, such as REBOOT_CONFIRMED.
@@ -155,7 +156,7 @@ namespace Meldedex.Device
                     return true;
                 }
 
-                LoggerService.LogError("Final status code was not READY_TO_RECEIVE_FILE");
+                LoggerService.LogError("Final status code was not READY_TO_RECEIVE_FILE or REBOOT_CONFIRMED");
                 return false;
             }
             catch (Exception e)
@@ -165,6 +166,12 @@ namespace Meldedex.Device
                 // false.
                 LoggerService.LogInfo("!!OTA: " + exception.Message);
                 return false;
+            }
+            finally
+            {
+                // Each run removes its own handler, so later runs on the same characteristic do not
+                // complete this run's task.
+                confirmChar.ValueChanged -= ConfirmCharHandler;
             }
         }
 

@@ -50,4 +50,11 @@ public class DecoderTests
         Assert.Throws<ArgumentException>(() => BreathManeuverInfo.Decode(Payload(Item(0x33, 31))));
         Assert.Throws<ArgumentException>(() => BreathManeuverInfo.Decode(new byte[18]));
     }
+
+    [Fact]
+    public void StatusAndErrorInfo_SkipOtherItems()
+    {
+        Assert.Equal((byte)'K', DeviceStatusInfo.Decode(Payload(Item(0x11, 1), Item(0x10, (byte)'K'))).StatusCode);
+        Assert.Equal((byte)0x33, ErrorInfo.Decode(Payload(Item(0x91, 5), Item(0x90, 0x33))).ErrorCode);
+    }
 }

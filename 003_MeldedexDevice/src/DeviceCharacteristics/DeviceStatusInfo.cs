@@ -47,10 +47,6 @@ public class DeviceStatusInfo : DeviceCharacteristicsBase
                 deviceStatusInfo.StatusCode = data[idx];
                 LoggerService.LogInfo($"Status Code decoded: {deviceStatusInfo.StatusCode}");
             }
-            else
-            {
-                idx++;
-            }
 
             // Steps past the value bytes to the next item's id.
             idx += length;

@@ -43,10 +43,6 @@ public class ErrorInfo : DeviceCharacteristicsBase
                 errorInfo.ErrorCode = data[idx];
                 LoggerService.LogInfo($"Error code decoded: {errorInfo.ErrorCode:x}");
             }
-            else
-            {
-                idx++;
-            }
 
             idx += length;
         }

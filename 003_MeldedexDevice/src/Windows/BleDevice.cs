@@ -157,6 +157,9 @@ namespace Meldedex.Device.Windows
             catch (Exception ex)
             {
                 LoggerService.LogError($"An error occurred while enabling notifications: {ex.Message}");
+                // As when services are missing, the device is released, and Connect fails.
+                this.Dispose();
+                throw;
             }
             finally
             {
@@ -259,7 +262,10 @@ namespace Meldedex.Device.Windows
                     {
                         // Handler is attached only after the descriptor write succeeds, so every
                         // cached characteristic has exactly one handler, which
-                        // DisableNotificaitons later removes.
+                        // DisableNotificaitons later removes. One subscribed by an earlier call
+                        // loses its handler first.
+                        if (_characteristicsCache.TryGetValue(characteristic.Uuid, out var subscribed))
+                            subscribed.ValueChanged -= Characteristic_ValueChanged;
                         characteristic.ValueChanged += Characteristic_ValueChanged;
                         _characteristicsCache[characteristic.Uuid] = characteristic;
                     }
@@ -279,8 +285,8 @@ namespace Meldedex.Device.Windows
         public async Task<GattCharacteristic> GetCharacteristicByUuidAsync(Guid characteristicUuid)
         {
             LoggerService.LogDebug($"Retrieving characteristic by UUID: {characteristicUuid}");
-            // Lookup is serialized with the subscribe and disable paths; the miss path below
-            // writes the cache without that lock.
+            // Lookup is serialized with the subscribe and disable paths, and so are the miss
+            // path's writes below.
             lock (_semaphore)
             {
                 if (_characteristicsCache.TryGetValue(characteristicUuid, out var characteristic))
@@ -304,8 +310,8 @@ namespace Meldedex.Device.Windows
                     {
                         // Every characteristic seen before the match is cached too, so later
                         // lookups for those skip service enumeration. These entries carry no
-                        // ValueChanged handler.
-                        _characteristicsCache[characteristic.Uuid] = characteristic;
+                        // ValueChanged handler, so they never replace a subscribed entry.
+                        lock (_semaphore) _characteristicsCache.TryAdd(characteristic.Uuid, characteristic);
                         if (characteristic.Uuid == characteristicUuid)
                         {
                             return characteristic;

@@ -18,6 +18,7 @@ internal class BleEnumerator : IDeviceEnumerator
     /// silences the others until StartScanning resets it.
     /// </summary>
     private static bool _deviceFound;
+    private static readonly object DeviceFoundLock = new();
     private readonly BluetoothLEAdvertisementWatcher _watcher = new();
 
     public BleEnumerator()
@@ -130,6 +131,13 @@ internal class BleEnumerator : IDeviceEnumerator
 
     private void HandleDevice(string deviceId, string deviceName, ulong bluetoothAddress)
     {
+        // Checked and set in one step, so of two advertisements arriving together on different
+        // threads only the first reports the device.
+        lock (DeviceFoundLock)
+        {
+            if (_deviceFound) return;
+            _deviceFound = true;
+        }
         DeviceInfo info = new()
         {
             Id = deviceId,
@@ -140,15 +148,11 @@ internal class BleEnumerator : IDeviceEnumerator
         LoggerService.LogInfo($"New device found: {deviceName} (ID: {deviceId}).");
         OnDeviceFound(info);
         // Stopped only after subscribers have been notified, so a handler runs while
-        // advertisements may still arrive; the flag below is not yet set during that time.
+        // advertisements may still arrive; the flag set above turns them away.
         _watcher.Stop();
 
         // Wait until status is updated.
         while (_watcher.Status != BluetoothLEAdvertisementWatcherStatus.Stopped) {
         }
-
-        // Set only after the watcher reports Stopped, so until then a queued advertisement can
-        // pass the check in Watcher_Received and report the device again.
-        _deviceFound = true;
     }
 }
