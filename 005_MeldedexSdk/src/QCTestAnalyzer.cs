@@ -72,8 +72,9 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         //sort by score, and take 2d ordered (middle) test as target score
         var sortedByScore = worstQualifyingTests
             .OrderBy(x => x.Score).ToList();
-        // Index 1 is the middle score in score order, not in date order.
-        var secondTest = sortedByScore[1];
+        // The middle score in score order, not in date order: index 1 of two or three tests, the
+        // only one of one.
+        var secondTest = sortedByScore[sortedByScore.Count / 2];
         var targetScore = secondTest.Score;
 
         return targetScore;

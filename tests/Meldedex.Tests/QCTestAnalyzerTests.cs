@@ -50,5 +50,6 @@ public class QCTestAnalyzerTests
     {
         Assert.Equal(20, _analyzer.GetTargetTestScore(new[] { Positive(25, 0), Positive(18, 20), Positive(20, 40) }));
         Assert.Null(_analyzer.GetTargetTestScore(new[] { Positive(25, 0, TestResult.Fail) }));
+        Assert.Equal(25, _analyzer.GetTargetTestScore(new[] { Positive(25, 0), Positive(40, 10, TestResult.Fail) }));
     }
 }
