@@ -125,19 +125,19 @@ public static class LoggerService
     private static void LogException(Exception ex)
     {
         // Log the main exception
-        Logger.Error(FormatMsg($"Error Message: {ex.Message}"));
-        Logger.Error(FormatMsg($"Error Source: {ex.Source}"));
-        Logger.Error(FormatMsg($"Error Stack Trace: {ex.StackTrace?.Trim()}"));
+        Logger.Error(FormatMsg($"Error Message: {ex.Message}", 4));
+        Logger.Error(FormatMsg($"Error Source: {ex.Source}", 4));
+        Logger.Error(FormatMsg($"Error Stack Trace: {ex.StackTrace?.Trim()}", 4));
 
         if (ex.TargetSite != null)
         {
-            Logger.Error(FormatMsg($"Error Method: {ex.TargetSite.Name}"));
+            Logger.Error(FormatMsg($"Error Method: {ex.TargetSite.Name}", 4));
         }
 
         // Log the exception data if any
         foreach (var key in ex.Data.Keys)
         {
-            Logger.Error(FormatMsg($"Error Data: {key} = {ex.Data[key]}"));
+            Logger.Error(FormatMsg($"Error Data: {key} = {ex.Data[key]}", 4));
         }
     }
 
@@ -146,39 +146,38 @@ public static class LoggerService
         // Loop through inner exceptions
         while (innerEx != null)
         {
-            Logger.Error(FormatMsg($"Inner Exception Error Message: {innerEx.Message}"));
-            Logger.Error(FormatMsg($"Inner Exception Error Source: {innerEx.Source}"));
-            Logger.Error(FormatMsg($"Inner Exception Error Stack Trace: {innerEx.StackTrace?.Trim()}"));
+            Logger.Error(FormatMsg($"Inner Exception Error Message: {innerEx.Message}", 4));
+            Logger.Error(FormatMsg($"Inner Exception Error Source: {innerEx.Source}", 4));
+            Logger.Error(FormatMsg($"Inner Exception Error Stack Trace: {innerEx.StackTrace?.Trim()}", 4));
 
             if (innerEx.TargetSite != null)
             {
-                Logger.Error(FormatMsg($"Inner Exception Error Method: {innerEx.TargetSite.Name}"));
+                Logger.Error(FormatMsg($"Inner Exception Error Method: {innerEx.TargetSite.Name}", 4));
             }
 
             // Log the exception data if any
             foreach (var key in innerEx.Data.Keys)
             {
-                Logger.Error(FormatMsg($"Inner Exception Data: {key} = {innerEx.Data[key]}"));
+                Logger.Error(FormatMsg($"Inner Exception Data: {key} = {innerEx.Data[key]}", 4));
             }
 
             innerEx = innerEx.InnerException;
         }
     }
 
-    private static string GetCaller()
+    private static string GetCaller(int frame)
     {
         // Frame 3 skips GetCaller, FormatMsg and the public Log method, so it names whoever called
-        // LogInfo and the like. Calling FormatMsg through any other path shifts which frame is
-        // reported.
-        var stackTrace = new StackFrame(3);
+        // LogInfo and the like. The exception helpers sit one frame deeper and pass 4.
+        var stackTrace = new StackFrame(frame);
         var callerMethod = stackTrace.GetMethod();
         return callerMethod?.DeclaringType?.Name + "::" + callerMethod?.Name;
     }
 
-    private static string FormatMsg(string msg)
+    private static string FormatMsg(string msg, int callerFrame = 3)
     {
         var threadId = Thread.CurrentThread.ManagedThreadId;
-        var caller = GetCaller();
+        var caller = GetCaller(callerFrame);
         return string.Format("[Thread:{0}] [{1}] {2}", threadId, caller, msg);
     }
 }
