@@ -1,7 +1,5 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Diagnostics;
-using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using CommunityToolkit.Mvvm.Input;
 using Meldedex.App.WPF.Services;
@@ -248,11 +246,8 @@ public class BreathGaugeViewModel : ViewModelBase
     #endregion
 
 
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
     private RelayCommand _retryCommand;
 
-    [ExcludeFromCodeCoverage]
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
     public IRelayCommand RetryCommand => _retryCommand ??= new RelayCommand(Retry);
 
     private void Retry()
@@ -332,13 +327,13 @@ public class BreathGaugeViewModel : ViewModelBase
     {
         Application.Current.Dispatcher.BeginInvoke((Action)(() =>
         {
-            var ellapsed = DateTime.Now.Subtract(StartTime).TotalMilliseconds;
+            var elapsed = DateTime.Now.Subtract(StartTime).TotalMilliseconds;
             if (_showIncentiveScreen && HasTrulyStarted)
             {
-                ElapsedMilliseconds = (float)ellapsed;
+                ElapsedMilliseconds = (float)elapsed;
             }
 
-            if (ellapsed > _timeToWaitForSoundInMs &&
+            if (elapsed > _timeToWaitForSoundInMs &&
                 (TestType != TestType.Training || TrainingTimer.IsRunning))
                 SoundService.Instance.Play(GaugeData);
         }));

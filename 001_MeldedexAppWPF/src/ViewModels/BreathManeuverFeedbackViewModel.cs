@@ -1,5 +1,3 @@
-using System.CodeDom.Compiler;
-using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Mvvm.Input;
 using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Services.Navigation;
@@ -31,12 +29,9 @@ public class BreathManeuverFeedbackViewModel
 
     #region Commands
 
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    private RelayCommand exitCommand;
+    private RelayCommand _exitCommand;
 
-    [ExcludeFromCodeCoverage]
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    public IRelayCommand ExitCommand => exitCommand ?? (exitCommand = new RelayCommand(Exit));
+    public IRelayCommand ExitCommand => _exitCommand ?? (_exitCommand = new RelayCommand(Exit));
 
     private void Exit()
     {

@@ -1,5 +1,3 @@
-using System.CodeDom.Compiler;
-using System.Diagnostics.CodeAnalysis;
 using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Services.BreatheTest;
 using Meldedex.App.WPF.Services.Navigation;
@@ -30,7 +28,7 @@ public partial class TestResultsViewModel : ViewModelBase
     private readonly INavigationService _navigationService;
     private readonly IMeldedexSdk _meldedexSdk;
     private string _purgingText;
-    private Timer timerRepeat;
+    private Timer _timerRepeat;
 
     public TestScoreViewModel ScoreViewModel { get; }
 
@@ -95,10 +93,10 @@ public partial class TestResultsViewModel : ViewModelBase
         // (4 minutes) after the result screen opens.
         if (ScoreService.CanRetry())
         {
-            timerRepeat = new Timer();
-            timerRepeat.Interval = 240000; //4mins until it's available post test.
-            timerRepeat.AutoReset = false;
-            timerRepeat.Elapsed += (_, _) =>
+            _timerRepeat = new Timer();
+            _timerRepeat.Interval = 240000; //4mins until it's available post test.
+            _timerRepeat.AutoReset = false;
+            _timerRepeat.Elapsed += (_, _) =>
             {
                 // Both conditions are checked again when the timer fires. ReadyForTest changes
                 // only on device updates, so CanRetry stays false until the device has reported it
@@ -106,7 +104,7 @@ public partial class TestResultsViewModel : ViewModelBase
                 CanRetry = ReadyForTest && ScoreService.CanRetry();
             };
             
-            timerRepeat.Start();
+            _timerRepeat.Start();
         }
 
         _soundService.Play(SoundsEnum.TestSuccess);
@@ -137,7 +135,7 @@ public partial class TestResultsViewModel : ViewModelBase
         NavigationServiceContext.TimerManager.OnPurgeTimerTick -= OnPurgeTimerTick;
         // Stopping the timer keeps a pending retry check from setting CanRetry after the page is
         // left.
-        timerRepeat?.Stop();
+        _timerRepeat?.Stop();
     }
 
     private void MeldedexDeviceUpdated(object sender, MeldedexEventArgs e)
@@ -276,7 +274,7 @@ public class TestScoreViewModel : ViewModelBase
                 return "";
             // Example: valid scores 20, 21 and 23 average to 21.333, which shows as "21.3". The
             // text is formatted with the current culture.
-            return Math.Round(ScoreService.ValidScores(false).Average(), 1).ToString();
+            return Math.Round(validScores.Average(), 1).ToString();
         }
     }
 

@@ -12,7 +12,7 @@ namespace Meldedex.App.WPF.Views;
 
 public partial class PurgeWindow
 {
-    private readonly DispatcherTimer animationTimer;
+    private readonly DispatcherTimer _animationTimer;
 
     private GifBitmapDecoder _gifDecoder;
     private int _currentFrameIndex;
@@ -24,18 +24,18 @@ public partial class PurgeWindow
     {
         InitializeComponent();
         // Every quarter second this timer both polls the device and advances one GIF frame.
-        animationTimer = new DispatcherTimer
+        _animationTimer = new DispatcherTimer
         {
             Interval = TimeSpan.FromSeconds(0.25)
         };
-        animationTimer.Tick += AnimationTimer_Tick;
+        _animationTimer.Tick += AnimationTimer_Tick;
         // Handlers run in subscription order, so the purge check runs before the frame step.
-        animationTimer.Tick += AnimateGif;
+        _animationTimer.Tick += AnimateGif;
         Loaded += PurgeWindow_Loaded;
         // However the window closes, both timers stop, so nothing polls the closed window.
         Closed += (_, _) =>
         {
-            animationTimer.Stop();
+            _animationTimer.Stop();
             _countdownTimer.Stop();
         };
 
@@ -74,7 +74,7 @@ public partial class PurgeWindow
 
     private void PurgeWindow_Loaded(object sender, RoutedEventArgs e)
     {
-        animationTimer.Start();
+        _animationTimer.Start();
 
         // Start the countdown timer when the window is loaded
         _countdownTimer.Start();
@@ -91,7 +91,7 @@ public partial class PurgeWindow
         var isPurgeComplete = deviceState == MeldedexState.Idle;
         if (isPurgeComplete)
         {
-            animationTimer.Stop();
+            _animationTimer.Stop();
             NavigateToTest();
             Close();
         }
