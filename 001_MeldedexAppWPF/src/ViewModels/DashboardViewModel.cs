@@ -1,12 +1,11 @@
 using System;
-using System.CodeDom.Compiler;
-using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using CommunityToolkit.Mvvm.Input;
 using Meldedex.App.WPF.Controls;
 using Meldedex.App.WPF.Services;
 using Meldedex.App.WPF.Services.Navigation;
 using Meldedex.App.WPF.Views;
+using Meldedex.Common;
 using Meldedex.Common.Resources.Languages;
 using Meldedex.Device.Windows;
 using Meldedex.Logging;
@@ -21,14 +20,11 @@ public class DashboardViewModel : ViewModelBase
     private readonly IMeldedexSdk _meldedexSdk;
     private readonly INavigationService _navigationService;
 
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    private RelayCommand tutorialCommand;
+    private RelayCommand _tutorialCommand;
 
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    private RelayCommand standardTestCommand;
+    private RelayCommand _standardTestCommand;
 
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    private RelayCommand shortTestCommand;
+    private RelayCommand _shortTestCommand;
 
     public string BottomMessage
     {
@@ -97,9 +93,7 @@ public class DashboardViewModel : ViewModelBase
 
     #region Command Handling
 
-    [ExcludeFromCodeCoverage]
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    public IRelayCommand TutorialCommand => tutorialCommand ?? (tutorialCommand = new RelayCommand(Tutorial, CanStartTutorial));
+    public IRelayCommand TutorialCommand => _tutorialCommand ?? (_tutorialCommand = new RelayCommand(Tutorial, CanStartTutorial));
 
     private void Tutorial()
     {
@@ -107,9 +101,7 @@ public class DashboardViewModel : ViewModelBase
         _navigationService.GoTo(ViewPageTypes.Tutorial);
     }
 
-    [ExcludeFromCodeCoverage]
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    public IRelayCommand StandardTestCommand => standardTestCommand ?? (standardTestCommand = new RelayCommand(StandardTest, CanStartTest));
+    public IRelayCommand StandardTestCommand => _standardTestCommand ?? (_standardTestCommand = new RelayCommand(StandardTest, CanStartTest));
 
     private void StandardTest()
     {
@@ -117,9 +109,7 @@ public class DashboardViewModel : ViewModelBase
         OnTestButtonClicked(TestType.TenSecond);
     }
 
-    [ExcludeFromCodeCoverage]
-    [GeneratedCode("CommunityToolkit.Mvvm.SourceGenerators.RelayCommandGenerator", "8.2.0.0")]
-    public IRelayCommand ShortTestCommand => shortTestCommand ?? (shortTestCommand = new RelayCommand(ShortTest, CanStartTest));
+    public IRelayCommand ShortTestCommand => _shortTestCommand ?? (_shortTestCommand = new RelayCommand(ShortTest, CanStartTest));
 
     private void ShortTest()
     {
@@ -136,7 +126,7 @@ public class DashboardViewModel : ViewModelBase
     private bool CanStartTutorial() => _meldedexSdk.Meldedex is
     {
         NOSensorErrorOnConnect: false,
-        Properties: { BatteryLevel: >= 5 } or { IsCharging: true }
+        Properties: { BatteryLevel: >= MeldedexProperties.CriticalBatteryLevel } or { IsCharging: true }
     } && _meldedexSdk.Meldedex.CheckDeviceBeforeTest() != MeldedexState.Purging;
 
     private bool CanStartTest() => _meldedexSdk.Meldedex is { } meldedex
@@ -146,7 +136,6 @@ public class DashboardViewModel : ViewModelBase
     {
         if (_meldedexSdk.Meldedex == null) return;
 
-        var result = _meldedexSdk.Meldedex.CheckDeviceBeforeTest();
         LoggerService.LogDebug($"DashboardView - Navigating to BreathManeuverFeedbackView with test type {testType}.");
         NavigationServiceContext.QCUserName = null;
 
@@ -210,7 +199,7 @@ public class DashboardViewModel : ViewModelBase
                     case { DeviceDaysUntilExpiration: 0 }:
                         BottomMessage = I18N.LocalString("DeviceEndOfLife");
                         break;
-                    case { BatteryLevel: < 5, IsCharging: false }:
+                    case { BatteryLevel: < MeldedexProperties.CriticalBatteryLevel, IsCharging: false }:
                         BottomMessage = I18N.LocalString("BatteryLevelCritical");
                         break;
                     default:

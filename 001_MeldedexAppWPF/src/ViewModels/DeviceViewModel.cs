@@ -55,7 +55,7 @@ public class DeviceViewModel : StatusViewModel
                     ValueDescription = I18N.LocalString("DaysLeft");
                     break;
 
-                case var value when value > 0 && value <= DeviceWarning60Days:
+                case var value when value > DeviceExpired && value <= DeviceWarning60Days:
                     StatusBarButtonVisibility = Visibility.Visible;
                     ImagePath = YellowDeviceImagePath;
                     Description = I18N.LocalString("DeviceNearEndOfLife");

@@ -9,6 +9,8 @@ using Meldedex.App.WPF.Services.Navigation;
 using Meldedex.App.WPF.Services.PopUp;
 using Meldedex.App.WPF.Services.QualityControl;
 using Meldedex.App.WPF.Views;
+using Meldedex.Common;
+using Meldedex.Common.Constants;
 using Meldedex.Common.Enums;
 using Meldedex.Common.Resources.Languages;
 using Meldedex.Logging;
@@ -82,7 +84,7 @@ namespace Meldedex.App.WPF.ViewModels
                 {
                     UserName = qualityControlUser.QualityControlUserName,
                     LastUserStatus = qualityControlUser.LastUserStatus?.ToResourceString(),
-                    NextTestDateTime = qualityControlUser.LastTestDateTime.AddHours(16),
+                    NextTestDateTime = qualityControlUser.LastTestDateTime.AddHours(Consts.QCUserTestTimeoutMinHours),
                     HasCompletedTest = qualityControlUser.LastTestDateTime != DateTime.MinValue,
                     QualityControlTestViewModels = new List<QCTestViewModel>()
                 };
@@ -90,11 +92,11 @@ namespace Meldedex.App.WPF.ViewModels
                 // A null test list leaves an empty score history rather than failing.
                 if (qualityControlUser.QualityControlUserTests is not null)
                 {
-                    foreach (var qualityControlUserQualityControlUserTest in qualityControlUser.QualityControlUserTests)
+                    foreach (var qualityControlUserTest in qualityControlUser.QualityControlUserTests)
                     {
                         var qcTestViewModel = new QCTestViewModel()
                         {
-                            Score = qualityControlUserQualityControlUserTest.Score,
+                            Score = qualityControlUserTest.Score,
                         };
                         
                         qualityControlUserViewModel.QualityControlTestViewModels!.Add(qcTestViewModel);
@@ -161,7 +163,7 @@ namespace Meldedex.App.WPF.ViewModels
 
             // ShowDialog returns null or false when the dialog is cancelled. Only an explicit true
             // starts a test.
-            if (result.HasValue && result.Value)
+            if (result == true)
             {
                 StartQcTest(vm.TestUserName);
             }
@@ -218,7 +220,7 @@ namespace Meldedex.App.WPF.ViewModels
             {
                 qcErrorString = I18N.LocalString("DeviceEndOfLife");
             }
-            else if (meldedex.Properties.BatteryLevel < 5 && !meldedex.Properties.IsCharging)
+            else if (meldedex.Properties.BatteryLevel < MeldedexProperties.CriticalBatteryLevel && !meldedex.Properties.IsCharging)
             {
                 qcErrorString = I18N.LocalString("BatteryLevelCritical");
             }

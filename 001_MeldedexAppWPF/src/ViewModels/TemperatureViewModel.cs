@@ -8,10 +8,10 @@ public class TemperatureViewModel : StatusViewModel
 {
     // Constants for temperature
 
-    private const float TemperatureLow14 = 14.6f;
-    private const float TemperatureHigh35 = 35.4f;
-    private const float TemperatureLow18 = 18;
-    private const float TemperatureHigh32 = 32;
+    private const float TemperatureLowError = 14.6f;
+    private const float TemperatureHighError = 35.4f;
+    private const float TemperatureLowWarning = 18;
+    private const float TemperatureHighWarning = 32;
 
     // Constants for images
     private const string RedTemperatureImagePath = "../Resources/Images/DeviceInfo/temperature_red.png";
@@ -49,13 +49,13 @@ public class TemperatureViewModel : StatusViewModel
                 Value = $"{ToFahrenheit(temperature):F1}{I18N.LocalString("FahrenheitLabel")}";
                 // The range text always shows the red limits, rounded by F0. For example, 14.6 °C
                 // is 58.28 °F and shows as "58", and 35.4 °C is 95.72 °F and shows as "96".
-                temperatureRangeConversion = $"{ToFahrenheit(TemperatureLow14):F0}-{ToFahrenheit(TemperatureHigh35):F0}{I18N.LocalString("FahrenheitLabel")}";
+                temperatureRangeConversion = $"{ToFahrenheit(TemperatureLowError):F0}-{ToFahrenheit(TemperatureHighError):F0}{I18N.LocalString("FahrenheitLabel")}";
             }
             else
             {
                 Value = $"{temperature:F1}{I18N.LocalString("CelsiusLabel")}";
                 // In Celsius the same limits show as "15-35".
-                temperatureRangeConversion = $"{TemperatureLow14:F0}-{TemperatureHigh35:F0}{I18N.LocalString("CelsiusLabel")}";
+                temperatureRangeConversion = $"{TemperatureLowError:F0}-{TemperatureHighError:F0}{I18N.LocalString("CelsiusLabel")}";
             }
 
             // The order of the cases matters because the red limits sit inside the yellow ones.
@@ -64,7 +64,7 @@ public class TemperatureViewModel : StatusViewModel
             switch (temperature)
             {
                 // Temperature is dangerous too cold
-                case < TemperatureLow14:
+                case < TemperatureLowError:
                     StatusBarButtonVisibility = Visibility.Visible;
                     ImagePath = RedTemperatureImagePath;
                     Description = I18N.FormattedString(
@@ -72,7 +72,7 @@ public class TemperatureViewModel : StatusViewModel
                         temperatureRangeConversion);
                     break;
                 // Temperature is dangerous too hot
-                case > TemperatureHigh35:
+                case > TemperatureHighError:
                     StatusBarButtonVisibility = Visibility.Visible;
                     ImagePath = RedTemperatureImagePath;
                     Description = I18N.FormattedString(
@@ -80,7 +80,7 @@ public class TemperatureViewModel : StatusViewModel
                         temperatureRangeConversion);
                     break;
                 // Temperature is becoming cold
-                case < TemperatureLow18:
+                case < TemperatureLowWarning:
                     StatusBarButtonVisibility = Visibility.Visible;
                     ImagePath = YellowTemperatureImagePath;
                     Description = I18N.FormattedString(
@@ -88,7 +88,7 @@ public class TemperatureViewModel : StatusViewModel
                         temperatureRangeConversion);
                     break;
                 // Temperature is becoming hot
-                case > TemperatureHigh32:
+                case > TemperatureHighWarning:
                     StatusBarButtonVisibility = Visibility.Visible;
                     ImagePath = YellowTemperatureImagePath;
                     Description = I18N.FormattedString(
@@ -111,7 +111,6 @@ public class TemperatureViewModel : StatusViewModel
     {
         // The nullable arithmetic passes null through unchanged. For example, 20 becomes 20 * 9 /
         // 5 + 32 = 68.
-        var result = celsiusTemperature * 9 / 5 + 32;
-        return result;
+        return celsiusTemperature * 9 / 5 + 32;
     }
 }

@@ -2,6 +2,7 @@ using Meldedex.App.WPF.Models;
 using Meldedex.App.WPF.Services.Cache;
 using Meldedex.App.WPF.Services.PopUp;
 using Meldedex.Common;
+using Meldedex.Common.Constants;
 using Meldedex.Common.Domain;
 using Meldedex.Common.Enums;
 using Meldedex.DataAccess;
@@ -49,14 +50,12 @@ namespace Meldedex.App.WPF.Services.QualityControl
 
         public List<DomainQCDevice> GetQualityControlDevices()
         {
-            List<DomainQCDevice> devices = _qcDeviceDao.FindAll().ToList();
-            return devices;
+            return _qcDeviceDao.FindAll().ToList();
         }
 
         public List<QCUserTest> GetQualityControlTests()
         {
-            List<QCUserTest> tests = _qcUserTestDao.FindAll().ToList();
-            return tests;
+            return _qcUserTestDao.FindAll().ToList();
         }
 
         /// <summary>
@@ -83,16 +82,15 @@ namespace Meldedex.App.WPF.Services.QualityControl
                 };
                 qualityControlUsers.Add(qualityControlUser);
 
-                int userId = user.Id;
                 List<QCUserTest> tests;
                 if (!includeNegativeTests)
                 {
                     // The whole test table is read again for each user and filtered in memory.
-                    tests = _qcUserTestDao.FindAll().Where(x => x.UserId == userId && x.TestType == QualityControlTestType.Positive).ToList();
+                    tests = _qcUserTestDao.FindAll().Where(x => x.UserId == user.Id && x.TestType == QualityControlTestType.Positive).ToList();
                 }
                 else
                 {
-                    tests = _qcUserTestDao.FindAll().Where(x => x.UserId == userId).ToList();
+                    tests = _qcUserTestDao.FindAll().Where(x => x.UserId == user.Id).ToList();
                 }
 
                 var qualityControlUserTests = new List<QualityControlUserTest>();
@@ -163,8 +161,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
                 DateCreated = DateTime.Now,
                 Status = QualityControlUserStatus.ConditionallyQualified
             };
-            int rows = _qcUserDao.Create(qcUser);
-            return rows;
+            return _qcUserDao.Create(qcUser);
         }
 
         /// <summary>
@@ -279,14 +276,13 @@ namespace Meldedex.App.WPF.Services.QualityControl
             }
             var cache = QCDeviceCacheService.Instance;
             var deviceId = cache.GetDeviceBySerialNumber(serialNumber).Id;
-            // Despite its name, this value is the start of today.
-            var dayBeforeToday = DateTime.Today;
+            var startOfToday = DateTime.Today;
             var dayEndToday = DateTime.Today.AddDays(1);
             var qcTestAmountForToday = _qcUserTestDao.FindAll().Count(x => x.TestType == QualityControlTestType.Positive &&
                                                                            x.DeviceId == deviceId &&
-                                                                           x.TestDateTime >= dayBeforeToday &&
+                                                                           x.TestDateTime >= startOfToday &&
                                                                            x.TestDateTime <= dayEndToday);
-            return qcTestAmountForToday == 4;
+            return qcTestAmountForToday == Consts.MaxDailyQCTestsPerDevice;
         }
 
         /// <summary>
@@ -303,7 +299,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
             }
 
             TimeSpan datesDifference = DateTime.Now - maxDateTimeTest.TestDateTime;
-            return datesDifference.TotalHours >= 16;
+            return datesDifference.TotalHours >= Consts.QCUserTestTimeoutMinHours;
         }
 
         /// <summary>
@@ -449,8 +445,7 @@ namespace Meldedex.App.WPF.Services.QualityControl
         public QCUser GetQCUserByName(string qcUserName)
         {
             var qualityControlUsers = _qcUserDao.FindAll();
-            var qcUser = qualityControlUsers.First(x => Equals(x.UserName, qcUserName));
-            return qcUser;
+            return qualityControlUsers.First(x => Equals(x.UserName, qcUserName));
         }
     }
 }

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Media;
+using Meldedex.Common.Constants;
 using Meldedex.Common.Enums;
 using Meldedex.Logging;
 using Properties;
@@ -159,10 +160,7 @@ public class SoundService : ISoundService
         // Volume rises linearly with distance from 3. At 3 it is 0.10, at 1.5 it is 0.40, and at 0
         // or 6 it is 0.70. Readings beyond 0..6 give more than 0.70.
         var relativeVolume = Math.Abs(gaugeData - midPoint) / range;
-        // The 0.6 factor equals MaximumVolumeLevel minus MinimumVolumeLevel.
-        var v = relativeVolume * 0.6 + MinimumVolumeLevel;
-
-        return v;
+        return relativeVolume * (MaximumVolumeLevel - MinimumVolumeLevel) + MinimumVolumeLevel;
     }
 
     /// <summary>
@@ -265,17 +263,14 @@ public class SoundService : ISoundService
     /// <returns></returns>
     private static SoundsEnum GetTargetSound(float gaugeData)
     {
-        var optimalLow = 2.8F;
-        var optimalHigh = 3.2F;
-
         SoundsEnum seToPlay;
 
         // The bounds 2.8 and 3.2 themselves count as optimal.
-        if (gaugeData < optimalLow)
+        if (gaugeData < Consts.GaugeDataLow)
         {
             seToPlay = SoundsEnum.Low;
         }
-        else if (gaugeData > optimalHigh)
+        else if (gaugeData > Consts.GaugeDataHigh)
         {
             seToPlay = SoundsEnum.High;
         }
