@@ -69,7 +69,7 @@ namespace Meldedex.App.WPF.Services
                     // Validate, that this index was not already added
                     if (AreWithin10PercentOr3ppb(Scores[i], Scores[j]) && !matchingIndexes.Contains(i))
                     {
-                        matchingScores.Add((int)Scores[i]);
+                        matchingScores.Add(Scores[i]);
                         matchingIndexes.Add(i);
                     }
                 }

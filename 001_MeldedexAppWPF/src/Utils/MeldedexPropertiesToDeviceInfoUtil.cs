@@ -43,8 +43,7 @@ public static class MeldedexPropertiesToDeviceInfoUtil
 
     public static QualityControlViewModel GetQualityControlViewModel(this MeldedexProperties properties)
     {
-        var viewModel = new QualityControlViewModel(properties?.QCStatus);
-        return viewModel;
+        return new QualityControlViewModel(properties?.QCStatus);
     }
 
     public static BluetoothViewModel GetBluetoothViewModel(this MeldedexProperties properties)
@@ -62,20 +61,17 @@ public static class MeldedexPropertiesToDeviceInfoUtil
 
     public static PressureViewModel GetPressureViewModel(this MeldedexProperties properties)
     {
-        var viewModel = new PressureViewModel(properties?.Pressure);
-        return viewModel;
+        return new PressureViewModel(properties?.Pressure);
     }
 
     public static TemperatureViewModel GetTemperatureViewModel(this MeldedexProperties properties)
     {
-        var viewModel = new TemperatureViewModel(properties?.Temperature);
-        return viewModel;
+        return new TemperatureViewModel(properties?.Temperature);
     }
 
     public static HumidityViewModel GetHumidityViewModel(this MeldedexProperties properties)
     {
-        var viewModel = new HumidityViewModel(properties?.Humidity);
-        return viewModel;
+        return new HumidityViewModel(properties?.Humidity);
     }
 
     public static BatteryViewModel GetBatteryViewModel(this MeldedexProperties properties)

@@ -24,9 +24,9 @@ public partial class AboutViewModel : ViewModelBase
     {
         _externalProcessesService = externalProcessesService;
 
-        string? result = softwareVersionService.GetSoftwareVersion();
+        string? softwareVersion = softwareVersionService.GetSoftwareVersion();
 
-        ApplicationVersion = result?.Substring(0, result.LastIndexOf('.'));
+        ApplicationVersion = softwareVersion?.Substring(0, softwareVersion.LastIndexOf('.'));
     }
 
     public static string TitleText => I18N.LocalString("About");

@@ -49,7 +49,7 @@ namespace Meldedex.App.WPF.ViewModels
             Value = $"{Math.Round((double)batteryLevel, 0)}%";
 
             // A null isCharging is treated as not charging.
-            if (isCharging != null && (bool)isCharging)
+            if (isCharging == true)
             {
                 switch (batteryLevel)
                 {

@@ -22,9 +22,8 @@ public class ErrorLogEntryViewModel
         Pressure = testError.Pressure is not null ? $"{testError.Pressure:F0}" : string.Empty;
         Temperature = testError.Temperature is not null ? $"{testError.Temperature:F0}" : string.Empty;
         SerialNumber = device.DeviceSerialNumber ?? string.Empty;
-        // Interpolation never yields null, so the fallback never applies; a null version becomes
-        // an empty string through the interpolation itself.
-        FirmwareVersion = $"{device.FirmwareVersion}" ?? string.Empty;
+        // A null version becomes an empty string through the interpolation.
+        FirmwareVersion = $"{device.FirmwareVersion}";
         SoftwareVersion = device.SoftwareVersion ?? string.Empty;
     }
 

@@ -51,7 +51,7 @@ namespace Meldedex.App.WPF.ViewModels
             LoggerService.LogDebug("NegativeControlResultView - Next button clicked. Navigating to BreathManeuverFeedbackView.");
             // Navigates the named ContentFrame directly rather than through NavigationService;
             // does nothing if the frame is not found.
-            var frameContent = Application.Current?.MainWindow?.FindName("ContentFrame") as System.Windows.Controls.Frame;
+            var frameContent = Application.Current?.MainWindow?.FindName("ContentFrame") as Frame;
             frameContent?.Navigate(new BreathManeuverFeedbackView(TestType.QualityControl));
         }
 

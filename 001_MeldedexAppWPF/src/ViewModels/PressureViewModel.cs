@@ -66,7 +66,7 @@ namespace Meldedex.App.WPF.ViewModels
 
             // Order matters: the error checks must come before the warning checks. Otherwise a
             // reading of 75 would match "near low" instead of "too low".
-            if (pressure is < (PressureLowError))
+            if (pressure is < PressureLowError)
             {
                 StatusBarButtonVisibility = Visibility.Visible;
                 ImagePath = RedPressureImagePath;
@@ -111,8 +111,7 @@ namespace Meldedex.App.WPF.ViewModels
                 //unit: mmHg
                 case "METRIC":
                     // 1 kPa is 7.5 mmHg, so 100 kPa gives 750.
-                    float? val = pressure * (float)7.5;
-                    return val ?? 0;
+                    return pressure * 7.5f ?? 0;
 
                 //unit: kPa
                 case "SI":
@@ -121,8 +120,7 @@ namespace Meldedex.App.WPF.ViewModels
                 //unit: hPa
                 case "SIH":
                     // 1 kPa is 10 hPa, so 100 kPa gives 1000.
-                    float? val2 = pressure * (float)10;
-                    return val2 ?? 0;
+                    return pressure * 10 ?? 0;
             }
             return 0;
         }

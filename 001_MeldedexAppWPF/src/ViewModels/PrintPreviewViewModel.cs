@@ -35,7 +35,7 @@ namespace Meldedex.App.WPF.ViewModels
                 Filter = "PDF files (*.pdf)|*.pdf",
                 ValidateNames = true,
                 Title = I18N.LocalString("SaveToPdf"),
-                FileName = $"{"Meldedex Flo Report"} {DateTime.Now:yy-MM-dd-HH-mm-ss}",
+                FileName = $"Meldedex Flo Report {DateTime.Now:yy-MM-dd-HH-mm-ss}",
             };
 
             if (saveFileDialog.ShowDialog() == true)
@@ -54,10 +54,7 @@ namespace Meldedex.App.WPF.ViewModels
             var printDialog = new PrintDialog();
             if (printDialog.ShowDialog() == true)
             {
-                // This cast cannot fail, because FixedDocument implements
-                // IDocumentPaginatorSource.
-                var paginatorSource = ResultsDocument as IDocumentPaginatorSource;
-                printDialog.PrintDocument(paginatorSource.DocumentPaginator, I18N.LocalString("Print"));
+                printDialog.PrintDocument(ResultsDocument.DocumentPaginator, I18N.LocalString("Print"));
             }
         }
     }

@@ -100,15 +100,15 @@ public partial class QualityControlSettingsViewModel : ViewModelBase
                 DeviceSerialNumber = data.DeviceSerialNumber
             };
             var qualityControlUserTests = data.QualityControlUserTests;
-            // Despite the name, this takes the newest test regardless of its status. An empty list
-            // gives null from MaxBy, so the last-test fields stay null.
-            QualityControlUserTest lastPositiveQualityControlUserTest = qualityControlUserTests != null ? qualityControlUserTests.MaxBy(x => x.TestDateTime) : null;
+            // The newest test, whatever its status. An empty list gives null from MaxBy, so the
+            // last-test fields stay null.
+            QualityControlUserTest lastQualityControlUserTest = qualityControlUserTests != null ? qualityControlUserTests.MaxBy(x => x.TestDateTime) : null;
 
-            if (lastPositiveQualityControlUserTest != null)
+            if (lastQualityControlUserTest != null)
             {
-                userViewModel.LastPositiveTestScoreInPpb = lastPositiveQualityControlUserTest.Score;
-                userViewModel.LastPositiveTestResult = lastPositiveQualityControlUserTest.TestStatus;
-                userViewModel.LastPositiveTestDateTime = lastPositiveQualityControlUserTest.TestDateTime;
+                userViewModel.LastPositiveTestScoreInPpb = lastQualityControlUserTest.Score;
+                userViewModel.LastPositiveTestResult = lastQualityControlUserTest.TestStatus;
+                userViewModel.LastPositiveTestDateTime = lastQualityControlUserTest.TestDateTime;
             }
             userViewModels.Add(userViewModel);
         }

@@ -78,7 +78,7 @@ namespace Meldedex.App.WPF.Services.BreatheTest
                 throw new ArgumentException("Not connected to device");
             }
 
-            string deviceId = properties.SerialNumber;
+            string serialNumber = properties.SerialNumber;
             int? firmwareVersionMajor = properties.FirmwareVersionMajor;
             if (firmwareVersionMajor is null)
             {
@@ -95,8 +95,7 @@ namespace Meldedex.App.WPF.Services.BreatheTest
             // 3.1 later.
             string firmwareVersion = $"{firmwareVersionMajor}.{firmwareVersionMinor}";
 
-            DomainDevice device = DeviceCacheService.Instance.GetDeviceBySerialNumber(deviceId, firmwareVersion);
-            return device;
+            return DeviceCacheService.Instance.GetDeviceBySerialNumber(serialNumber, firmwareVersion);
         }
     }
 }

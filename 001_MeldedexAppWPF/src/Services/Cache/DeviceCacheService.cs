@@ -40,13 +40,13 @@ namespace Meldedex.App.WPF.Services.Cache
         public DomainDevice GetDeviceBySerialNumber(string serialNumber, string firmwareVersion)
         {
             //check cache
-            var qcDevice = TryGettingFromCache(serialNumber);
+            var device = TryGettingFromCache(serialNumber);
             //check db
-            qcDevice ??= TryGettingFromDatabase(serialNumber);
+            device ??= TryGettingFromDatabase(serialNumber);
             //create device
-            qcDevice ??= CreateDeviceInDbAndAddToCache(serialNumber, firmwareVersion);
+            device ??= CreateDeviceInDbAndAddToCache(serialNumber, firmwareVersion);
 
-            return qcDevice;
+            return device;
         }
 
         private DomainDevice? TryGettingFromCache(string serialNumber)
@@ -76,13 +76,12 @@ namespace Meldedex.App.WPF.Services.Cache
 
         private static DomainDevice CreateDevice(string serialNumber, string firmwareVersion)
         {
-            var device = new DomainDevice
+            return new DomainDevice
             {
                 FirmwareVersion = float.Parse(firmwareVersion, CultureInfo.InvariantCulture.NumberFormat),
                 DeviceSerialNumber = serialNumber,
                 SoftwareVersion = SoftwareVersionService.Instance.GetSoftwareVersion()
             };
-            return device;
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Meldedex.App.WPF.Services.Cache
 
         private DomainQCDevice CreateDeviceInDbAndAddToCache(string serialNumber)
         {
-            // New rows start as NotSupported until GetDeviceStatus or ToggleQCStatus overwrites
+            // New rows start as Disabled until GetDeviceStatus or ToggleQCStatus overwrites
             // QCStatus.
             DomainQCDevice qcDevice = new()
             {

@@ -13,14 +13,14 @@ public class ChartService
     /// Create Original Chart
     /// </summary>
     /// <param name="viewModel"></param>
-    /// <param name="isForchartThumbnail"></param>
+    /// <param name="isForChartThumbnail"></param>
     /// <returns></returns>
-    public PlotModel CreateOriginalChart(QualityControlUserViewModel viewModel, bool isForchartThumbnail = default)
+    public PlotModel CreateOriginalChart(QualityControlUserViewModel viewModel, bool isForChartThumbnail = default)
     {
         var plotModel = new PlotModel();
 
         // Thumbnails leave out the title.
-        if (!isForchartThumbnail)
+        if (!isForChartThumbnail)
         {
             plotModel.Title = I18N.FormattedString("TestDataForX", viewModel.UserName);
         }
