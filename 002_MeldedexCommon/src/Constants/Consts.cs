@@ -42,9 +42,9 @@ namespace Meldedex.Common.Constants
         
         
         /// <summary>
-        /// These match the green band of BreathGaugeValues, 2.8 to 3.2; change both together.
+        /// The green band of BreathGaugeValues, 2.8 to 3.2.
         /// </summary>
-        public static readonly float GaugeDataLow = 2.8f; 
-        public static readonly float GaugeDataHigh = 3.2f; 
+        public static readonly float GaugeDataLow = BreathGaugeValues.GreenBottom; 
+        public static readonly float GaugeDataHigh = BreathGaugeValues.GreenTop; 
     }
 }

@@ -8,11 +8,11 @@ namespace Meldedex.Common.Enums
     /// </summary>
     public static class QualityControlUserStatusExtensions
     {
-        public static string ToResourceString(this QualityControlUserStatus testType)
+        public static string ToResourceString(this QualityControlUserStatus status)
         {
             // The resource keys here carry no enum-name prefix, unlike the other extensions in
             // this folder.
-            switch (testType)
+            switch (status)
             {
                 case QualityControlUserStatus.ConditionallyQualified:
                     return I18N.LocalString("UserConditionallyQualified");
@@ -22,7 +22,7 @@ namespace Meldedex.Common.Enums
                     return I18N.LocalString("UserDisqualified");
                 // Throws for any value outside the three defined statuses.
                 default:
-                    throw new ArgumentOutOfRangeException(nameof(testType), testType, null);
+                    throw new ArgumentOutOfRangeException(nameof(status), status, null);
             }
         }
     }

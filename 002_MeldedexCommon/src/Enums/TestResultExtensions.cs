@@ -8,9 +8,9 @@ namespace Meldedex.Common.Enums
     /// </summary>
     public static class TestResultExtensions
     {
-        public static string ToResourceString(this TestResult testType)
+        public static string ToResourceString(this TestResult result)
         {
-            switch (testType)
+            switch (result)
             {
                 case TestResult.Pass:
                     return I18N.LocalString("TestResult_Pass");
@@ -18,7 +18,7 @@ namespace Meldedex.Common.Enums
                     return I18N.LocalString("TestResult_Fail");
                 // None has no display text and throws, so only call this once a result is set.
                 default:
-                    throw new ArgumentOutOfRangeException(nameof(testType), testType, null);
+                    throw new ArgumentOutOfRangeException(nameof(result), result, null);
             }
         }
     }

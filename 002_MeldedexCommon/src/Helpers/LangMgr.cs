@@ -65,16 +65,15 @@ namespace Meldedex.Common.Helpers
 			var attributes                     = assembly.GetCustomAttributes( typeof(NeutralResourcesLanguageAttribute), false );
 			// Requires the assembly to declare NeutralResourcesLanguageAttribute; otherwise
 			// indexing the empty array throws.
-			NeutralResourcesLanguageAttribute nral  = (NeutralResourcesLanguageAttribute) attributes[0];
+			NeutralResourcesLanguageAttribute neutralLanguage  = (NeutralResourcesLanguageAttribute) attributes[0];
 
-			string cultureName                 = nral.CultureName;
-			return cultureName;
+			return neutralLanguage.CultureName;
 		}
 
 		private static bool CheckCultureFileExists( string cultureName )
 		{
-			string tmp = cultureName.Replace( "-", "_" );
-			string culture = $"Meldedex.Common.Resources.Languages.{tmp}";
+			string resourceClassName = cultureName.Replace( "-", "_" );
+			string culture = $"Meldedex.Common.Resources.Languages.{resourceClassName}";
 			// The name is not assembly-qualified, so the lookup searches only this assembly and
 			// the core library, ignoring case.
 			Type type = Type.GetType( culture, false, true );
