@@ -82,8 +82,7 @@ namespace Meldedex.Device
         public async Task<bool> UpdateDevice(BleDevice device, string firmwareFile)
         {
             //Find and Configure both of the required Characteristics for the DFU process
-            GattCharacteristic baseAddrChar = await device.GetCharacteristicByUuidAsync(MeldedexUuids.FuotaBaseAddrCharacteristic);
-            baseAddrCharacteristic = baseAddrChar;
+            baseAddrCharacteristic = await device.GetCharacteristicByUuidAsync(MeldedexUuids.FuotaBaseAddrCharacteristic);
             GattCharacteristic confirmChar = await device.GetCharacteristicByUuidAsync(MeldedexUuids.FuotaConfirmCharacteristic);
             GattCharacteristic rawDataChar = await device.GetCharacteristicByUuidAsync(MeldedexUuids.FuotaRawDataCharacteristic);
 
@@ -129,17 +128,17 @@ namespace Meldedex.Device
                 LoggerService.LogInfo(">> Starting the file transfer");
 
                 //Start Sending Packets of Flash Page Size having in mind the PDU Size reported!
-                int chunckIndex = 0;
+                int chunkIndex = 0;
                 // A NOT_READY reply leaves statusCode at 0x03, so the loop sends nothing.
-                while (statusCode == READY_TO_RECEIVE_FILE && chunckIndex < fileSize)
+                while (statusCode == READY_TO_RECEIVE_FILE && chunkIndex < fileSize)
                 {
                     // The last chunk takes what is left; for example, 1000 bytes at 244 per chunk
                     // give four full writes and one of 24 bytes.
-                    int length = Math.Min(fileSize - chunckIndex, chunkSize);
+                    int length = Math.Min(fileSize - chunkIndex, chunkSize);
                     byte[] toSend = new byte[length];
-                    Array.Copy(fileData, chunckIndex, toSend, 0, length);
+                    Array.Copy(fileData, chunkIndex, toSend, 0, length);
                     await rawDataChar.WriteValueAsync(toSend.AsBuffer());
-                    chunckIndex += length;
+                    chunkIndex += length;
                 }
 
                 // Sent even when no chunk went out, so the device always hears the end of the
@@ -161,10 +160,9 @@ namespace Meldedex.Device
             }
             catch (Exception e)
             {
-                Exception exception = e;
                 // Any failure, including a missing file or a failed write, ends here and returns
                 // false.
-                LoggerService.LogInfo("!!OTA: " + exception.Message);
+                LoggerService.LogInfo("!!OTA: " + e.Message);
                 return false;
             }
             finally

@@ -19,7 +19,7 @@ namespace Meldedex.Device.Windows
     /// </summary>
     public class BleDevice : IDevice, IDisposable
     {
-        protected global::Windows.Devices.Bluetooth.BluetoothLEDevice device;
+        protected BluetoothLEDevice device;
         public event EventHandler<DeviceNotificationEventArgs> NotificationReceived;
 
         private Dictionary<Guid, GattCharacteristic> _characteristicsCache = new Dictionary<Guid, GattCharacteristic>();
@@ -188,7 +188,7 @@ namespace Meldedex.Device.Windows
 
         }
 
-        public void DisableNotificaitons()
+        public void DisableNotifications()
         {
             LoggerService.LogInfo("Disabling notifications for BLE device.");
             lock (_semaphore)
@@ -262,7 +262,7 @@ namespace Meldedex.Device.Windows
                     {
                         // Handler is attached only after the descriptor write succeeds, so every
                         // cached characteristic has exactly one handler, which
-                        // DisableNotificaitons later removes. One subscribed by an earlier call
+                        // DisableNotifications later removes. One subscribed by an earlier call
                         // loses its handler first.
                         if (_characteristicsCache.TryGetValue(characteristic.Uuid, out var subscribed))
                             subscribed.ValueChanged -= Characteristic_ValueChanged;

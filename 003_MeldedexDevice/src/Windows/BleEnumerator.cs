@@ -99,7 +99,7 @@ internal class BleEnumerator : IDeviceEnumerator
         if (_deviceFound) return;
         // Hex without padding, e.g. address 0x00A1B2C3D4E5 gives "A1B2C3D4E5"; with the local name
         // it forms "BLE/A1B2C3D4E5/name".
-        string bluetoothAddress = (args.BluetoothAddress).ToString("X");
+        string bluetoothAddress = args.BluetoothAddress.ToString("X");
 
         string localName = args.Advertisement.LocalName;
         string deviceId = $"BLE/{bluetoothAddress}/{localName}";
