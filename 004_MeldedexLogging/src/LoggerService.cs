@@ -169,8 +169,8 @@ public static class LoggerService
     {
         // Frame 3 skips GetCaller, FormatMsg and the public Log method, so it names whoever called
         // LogInfo and the like. The exception helpers sit one frame deeper and pass 4.
-        var stackTrace = new StackFrame(frame);
-        var callerMethod = stackTrace.GetMethod();
+        var stackFrame = new StackFrame(frame);
+        var callerMethod = stackFrame.GetMethod();
         return callerMethod?.DeclaringType?.Name + "::" + callerMethod?.Name;
     }
 
