@@ -1,3 +1,4 @@
+using Meldedex.Common.Constants;
 using Meldedex.Common.Domain;
 using Meldedex.Common.Enums;
 using Meldedex.Sdk.Interfaces;
@@ -30,7 +31,7 @@ public class QCTestAnalyzer : IQCTestAnalyzer
             .Where(x => x.TestType == QualityControlTestType.Positive)
             .ToList();
         
-        //if user has no positive tests or only one, result is failed if any failed, otherwise indeterminate
+        //if user has no positive tests or only one, result is Disqualified if any failed, otherwise ConditionallyQualified
         if (positiveUserTests.Count <= 1)
             return positiveUserTests.Any(x => x.Result == TestResult.Fail) 
                 ? QualityControlUserStatus.Disqualified 
@@ -40,14 +41,14 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         // test with no close neighbours still comes back on its own.
         var bestResults = GetQualifyingTests(positiveUserTests);
         
-        // With two positive tests, both must qualify together to stay Indeterminate.
-        if (positiveUserTests.Count < 3) //means user doesn't have all 3 tests
+        // With two positive tests, both must qualify together to stay ConditionallyQualified.
+        if (positiveUserTests.Count < Consts.QualifyingTestCount) //means user doesn't have all 3 tests
             return bestResults.Count == positiveUserTests.Count
                 ? QualityControlUserStatus.ConditionallyQualified
                 : QualityControlUserStatus.Disqualified;
             
         //if user has all 3 tests
-        return bestResults.Count == 3 
+        return bestResults.Count == Consts.QualifyingTestCount 
             ? QualityControlUserStatus.Qualified 
             : QualityControlUserStatus.Disqualified;
     }
@@ -65,26 +66,25 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         if (!qualifyingTests.Any()) return null;
         
         //take the 3 earliest qualifying tests
-        var worstQualifyingTests = qualifyingTests
+        var earliestQualifyingTests = qualifyingTests
             .OrderBy(x => x.TestDateTime)
-            .Take(3);
+            .Take(Consts.QualifyingTestCount);
         
         //sort by score, and take 2d ordered (middle) test as target score
-        var sortedByScore = worstQualifyingTests
+        var sortedByScore = earliestQualifyingTests
             .OrderBy(x => x.Score).ToList();
         // The middle score in score order, not in date order: index 1 of two or three tests, the
         // only one of one.
-        var secondTest = sortedByScore[sortedByScore.Count / 2];
-        var targetScore = secondTest.Score;
+        var middleTest = sortedByScore[sortedByScore.Count / 2];
 
-        return targetScore;
+        return middleTest.Score;
     }
 
     /// <summary>
     /// Passes only for scores from -4 to 4, both ends included.
     /// </summary>
     private static TestResult GetNegativeQCTestResult(QCUserTest userTest)
-        => userTest.Score is >= -4 and <= 4 ? TestResult.Pass : TestResult.Fail;
+        => userTest.Score is >= Consts.NegativeControlThresholdMin and <= Consts.NegativeControlThresholdMax ? TestResult.Pass : TestResult.Fail;
 
     private static TestResult GetPositiveQCTestResult(QCUserTest userTest, int? targetScore)
     {
@@ -102,7 +102,7 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         }
         
         // Both ends of the range are included, so scores of 5 and 40 pass.
-        var qcTestConditionSatisfied = testScore is >= 5 and <= 40;
+        var qcTestConditionSatisfied = testScore is >= Consts.PositiveTestThresholdMin and <= Consts.PositiveTestThresholdMax;
 
         return qcTestConditionSatisfied && targetScoreSatisfied
             ? TestResult.Pass
@@ -122,7 +122,7 @@ public class QCTestAnalyzer : IQCTestAnalyzer
             
         // Fewer than 3 passed tests lowers the bar. With one passed test, that test qualifies
         // alone.
-        var maximumTestsFound = Math.Min(3, successfulTests.Count);
+        var maximumTestsFound = Math.Min(Consts.QualifyingTestCount, successfulTests.Count);
         
         var bestResults = new List<QCUserTest>();
         // The first test in date order that has enough close neighbours wins. Later candidates are
@@ -137,10 +137,10 @@ public class QCTestAnalyzer : IQCTestAnalyzer
             var laterTests = successfulTests.Skip(i + 1);
             //keep only tests within the time range after the first
             var testsInTimeRange = laterTests.Where(laterTest =>
-                (laterTest.TestDateTime - firstTest.TestDateTime).TotalHours < 192);
+                (laterTest.TestDateTime - firstTest.TestDateTime).TotalHours < Consts.QCUserQualificationPeriodInHours);
             //check score in range
             var testsInScoreRange =
-                testsInTimeRange.Where(x => Math.Abs(firstTest.Score - x.Score) <= 10);
+                testsInTimeRange.Where(x => Math.Abs(firstTest.Score - x.Score) <= Consts.QCUserQualificationScoreRange);
 
             var testsInRange = testsInScoreRange.ToList();
             
@@ -157,6 +157,6 @@ public class QCTestAnalyzer : IQCTestAnalyzer
         }
         
         //take only 3
-        return bestResults.Take(3).ToList();
+        return bestResults.Take(Consts.QualifyingTestCount).ToList();
     }
 }
