@@ -65,8 +65,7 @@ public class DeviceDao : IDao<DomainDevice>
 		var devices = db.GetCollection<DomainDevice>("device");
 
 		// Returns false when no document with this id exists; nothing is inserted.
-		var papers = devices.Update(device);
-		return papers;
+		return devices.Update(device);
 	}
 
 	public bool Delete(int id)
@@ -74,7 +73,6 @@ public class DeviceDao : IDao<DomainDevice>
 		using var db = new LiteDatabase(_connectionString);
 		var devices = db.GetCollection<DomainDevice>("device");
 
-		var papers = devices.Delete(id);
-		return papers;
+		return devices.Delete(id);
 	}
 }

@@ -70,8 +70,8 @@ public class QCDeviceDao : IDao<DomainQCDevice>
 		var dbSelector = new DbSelector(_dbContext);
 		var qcUserTestDao = dbSelector.QCUserTestDao;
 
-		var userTest = qcUserTestDao.FindAll().Where(x => x.DeviceId == id);
-		foreach (var x in userTest)
+		var deviceTests = qcUserTestDao.FindAll().Where(x => x.DeviceId == id);
+		foreach (var x in deviceTests)
 		{
 			qcUserTestDao.Delete(x.Id);
 		}
@@ -90,8 +90,7 @@ public class QCDeviceDao : IDao<DomainQCDevice>
 		var qcDevices = db.GetCollection<DomainQCDevice>(QcDeviceCollectionName);
 
 		// ToList runs the query while the handle is still open.
-		var deviceTests = qcDevices.FindAll().ToList();
-		return deviceTests;
+		return qcDevices.FindAll().ToList();
 
 	}
 
@@ -100,8 +99,7 @@ public class QCDeviceDao : IDao<DomainQCDevice>
 		using var db = new LiteDatabase(_connectionString);
 		var qcDevices = db.GetCollection<DomainQCDevice>(QcDeviceCollectionName);
 
-		var deviceTest = qcDevices.FindById(id);
-		return deviceTest;
+		return qcDevices.FindById(id);
 	}
 
 	public bool Update(DomainQCDevice entity)

@@ -65,8 +65,8 @@ public class QCUserDao : IDao<QCUser>
 		var qcUserTestDao = dbSelector.QCUserTestDao;
 
 		// A user id of 0 matches no stored result, because Create rejects results with UserId 0.
-		var userTest = qcUserTestDao.FindAll().Where(x => x.UserId == id);
-		foreach (var x in userTest)
+		var userTests = qcUserTestDao.FindAll().Where(x => x.UserId == id);
+		foreach (var x in userTests)
 		{
 			qcUserTestDao.Delete(x.Id);
 		}
@@ -87,8 +87,7 @@ public class QCUserDao : IDao<QCUser>
 		using var db = new LiteDatabase(_connectionString);
 		var qcUsers = db.GetCollection<QCUser>();
 
-		var users = qcUsers.FindById(id);
-		return users;
+		return qcUsers.FindById(id);
 	}
 
 	public bool Update(QCUser entity)

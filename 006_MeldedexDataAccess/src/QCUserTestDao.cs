@@ -84,7 +84,6 @@ public class QCUserTestDao : IDao<QCUserTest>
 		using var db = new LiteDatabase(_connectionString);
 		var userTests = db.GetCollection<QCUserTest>();
 
-		var test = userTests.Update(entity);
-		return test;
+		return userTests.Update(entity);
 	}
 }

@@ -76,8 +76,7 @@ public class TestDao : IDao<Test>
 		var tests = db.GetCollection<Test>();
 
 		// False when the id is not stored.
-		var test = tests.Update(entity);
-		return test;
+		return tests.Update(entity);
 	}
 
 	public bool Delete(int id)
